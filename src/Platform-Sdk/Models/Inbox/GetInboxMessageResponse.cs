@@ -1,0 +1,7 @@
+namespace Platform.Sdk.Models.Inbox
+{
+    public class GetInboxMessageResponse
+    {
+        public InboxMessageInfo inboxMessageInfo;
+    }
+}

@@ -1,0 +1,10 @@
+namespace Platform.Sdk.Models.Inbox
+{
+    public class MarkReceivedResponse
+    {
+
+        public MarkReceivedResponse()
+        {
+        }
+    }
+}

@@ -1,0 +1,6 @@
+namespace Platform.Sdk.Models.Inbox
+{
+    public class MarkSeenResponse
+    {
+    }
+}

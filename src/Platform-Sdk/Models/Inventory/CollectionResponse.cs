@@ -1,0 +1,7 @@
+namespace Platform.Sdk.Models.Inventory
+{
+    public class CollectionResponse
+    {
+        public string collectionId;
+    }
+}

@@ -1,0 +1,10 @@
+using System.Collections.Generic;
+
+namespace Platform.Sdk.Models.Commerce
+{
+  public class RedeemCouponsRequest
+  {
+    public List<string> couponCodes;
+    public string locale;
+  }
+}

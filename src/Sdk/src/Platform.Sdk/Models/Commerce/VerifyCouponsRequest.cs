@@ -1,0 +1,10 @@
+using System.Collections.Generic;
+
+namespace Platform.Sdk.Models.Commerce
+{
+  public class VerifyCouponsRequest
+  {
+    public List<string> couponCodes;
+    public string locale;
+  }
+}

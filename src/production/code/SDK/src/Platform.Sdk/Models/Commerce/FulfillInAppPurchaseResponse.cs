@@ -1,0 +1,6 @@
+namespace Platform.Sdk.Models.Commerce
+{
+  public class FulfillInAppPurchaseResponse
+  {
+  }
+}

@@ -1,0 +1,11 @@
+using System.Collections.Generic;
+
+namespace Platform.Sdk.Models.Config
+{
+  public class ConfigDocumentGetResponse
+  {
+    public string id;
+    public string revision;
+    public Dictionary<string, ConfigDocumentResponseValue> data;
+  }
+}

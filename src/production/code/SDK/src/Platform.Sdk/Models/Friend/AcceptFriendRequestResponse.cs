@@ -1,0 +1,7 @@
+namespace Platform.Sdk.Models.Friend
+{
+  public class AcceptFriendRequestResponse
+  {
+    public string message;
+  }
+}

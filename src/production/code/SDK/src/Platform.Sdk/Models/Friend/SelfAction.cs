@@ -1,0 +1,12 @@
+namespace Platform.Sdk.Models.Friend
+{
+  public class SelfAction
+  {
+    public readonly string externalToken;
+
+    public SelfAction(string externalToken)
+    {
+      this.externalToken = externalToken;
+    }
+  }
+}

@@ -1,0 +1,7 @@
+namespace Platform.Sdk.Models.Friend
+{
+  public class SendFriendRequestResponse
+  {
+    public string message;
+  }
+}

@@ -1,0 +1,6 @@
+namespace Platform.Sdk.Models.Friend
+{
+  public class UnblockUserResponse
+  {
+  }
+}
