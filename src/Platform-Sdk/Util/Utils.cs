@@ -15,7 +15,7 @@ namespace Platform.Sdk.Util
             return String.Join(Environment.NewLine, map.Select(pair => pair.Key + ": " + (pair.Value ?? "<null>")));
         }
 
-        public static string DumpList<T>(List<T> list)
+        public static string DumpList<T>(this List<T> list)
         {
             if (list == null)
             {
@@ -48,7 +48,7 @@ namespace Platform.Sdk.Util
         /// Returns the innermost exception's message if the exception is an aggregate exception.
         /// Otherwise, returns the base message.
         /// </summary>
-        public static string ExceptionSummary(Exception ex)
+        public static string ExceptionSummary(this Exception ex)
         {
             while (true)
             {
@@ -130,7 +130,7 @@ namespace Platform.Sdk.Util
         }
         
         
-        public static Exception CleanupException(Exception ex)
+        public static Exception CleanupException(this Exception ex)
         {
             while (true)
             {

@@ -1,5 +1,5 @@
 using System.Collections.Generic;
-using FlatBuffers;
+using Google.FlatBuffers;
 
 namespace Platform.Sdk.Flatbuffers
 {

@@ -1,4 +1,4 @@
-using FlatBuffers;
+using Google.FlatBuffers;
 using Platform.Sdk.Flatbuffers;
 
 namespace Platform.Sdk.Models.Matchmaking

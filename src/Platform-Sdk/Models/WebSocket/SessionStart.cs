@@ -29,9 +29,9 @@ namespace Platform.Sdk.Models.WebSocket
             return this;
         }
         
-        public void WriteFb(FlatBuffers.FlatBufferBuilder builder)
+        public void WriteFb(Google.FlatBuffers.FlatBufferBuilder builder)
         {
-            var stringPairs = new FlatBuffers.Offset<com.daldedor.studio.contracts.client_websocket.StringValue>[Fields.Count];
+            var stringPairs = new Google.FlatBuffers.Offset<com.daldedor.studio.contracts.client_websocket.StringValue>[Fields.Count];
             for (var i = 0; i < stringPairs.Length; i++)
             {
                 var field = Fields[i];

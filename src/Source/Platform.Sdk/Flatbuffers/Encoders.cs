@@ -16,7 +16,7 @@ using com.daldedor.studio.contracts.client_routing;
 using com.daldedor.studio.contracts.client_user;
 using com.daldedor.studio.contracts.client_websocket;
 
-using FlatBuffers;
+using Google.FlatBuffers;
 using Platform.Sdk.Util;
 
 namespace Platform.Sdk.Flatbuffers
@@ -78,6 +78,9 @@ namespace Platform.Sdk.Flatbuffers
             { typeof(ProfileDataGetAllRequest), (object request, FlatBufferBuilder builder) => Encode((ProfileDataGetAllRequest)request, builder) },
             { typeof(ProfileDataGetRequest), (object request, FlatBufferBuilder builder) => Encode((ProfileDataGetRequest)request, builder) },
             { typeof(QueryRequest), (object request, FlatBufferBuilder builder) => Encode((QueryRequest)request, builder) },
+            { typeof(ClaimQueryRequest), (object request, FlatBufferBuilder builder) => Encode((ClaimQueryRequest)request, builder) },
+            { typeof(ProfileQueryRequest), (object request, FlatBufferBuilder builder) => Encode((ProfileQueryRequest)request, builder) },
+            { typeof(InfoQueryRequest), (object request, FlatBufferBuilder builder) => Encode((InfoQueryRequest)request, builder) },
             { typeof(QueryRouteRequest), (object request, FlatBufferBuilder builder) => Encode((QueryRouteRequest)request, builder) },
             { typeof(DataStoreGetRequest), (object request, FlatBufferBuilder builder) => Encode((DataStoreGetRequest)request, builder) },
             { typeof(DataStoreOverwriteRequest), (object request, FlatBufferBuilder builder) => Encode((DataStoreOverwriteRequest)request, builder) },
@@ -482,6 +485,105 @@ namespace Platform.Sdk.Flatbuffers
 			var gameContext = builder.CreateByteArray(request.gameContext);
 			var queryId = builder.CreateString(request.queryId);
 			var orc = com.daldedor.studio.contracts.client_gameserver.QueryRequest.CreateQueryRequest(builder, queryId, gameContext);
+			
+			builder.Finish(orc.Value);
+		}
+		
+		internal static void Encode(this ClaimQueryRequest request, FlatBufferBuilder builder)
+		{
+			var keysOffset = default(VectorOffset);
+			if (request.keys != null)
+			{
+				var keyOffsets = new StringOffset[request.keys.Count];
+				for (var i = 0; i < request.keys.Count; i++)
+				{
+					var str = request.keys[i];
+					if (str == null)
+					{
+						throw new ArgumentException("Profile key cannot be null");
+					}
+					
+					keyOffsets[i] = builder.CreateString(str);
+				}
+				keysOffset = com.daldedor.studio.contracts.client_query.ClaimQueryRequest.CreateKeysVector(builder, keyOffsets);
+			}
+			
+			var configDocIdsOffset = default(VectorOffset);
+			if (request.configDocIds != null)
+			{
+				var configDocIdOffsets = new StringOffset[request.configDocIds.Count];
+				for (var i = 0; i < request.configDocIds.Count; i++)
+				{
+					var str = request.configDocIds[i];
+					if (str == null)
+					{
+						throw new ArgumentException("Config document id cannot be null");
+					}
+					
+					configDocIdOffsets[i] = builder.CreateString(str);
+				}
+				configDocIdsOffset = com.daldedor.studio.contracts.client_query.ClaimQueryRequest.CreateConfigDocIdsVector(builder, configDocIdOffsets);
+			}
+			
+			var contextOffset = builder.CreateByteArrayOrNull(request.context);
+			
+			com.daldedor.studio.contracts.client_query.ClaimQueryRequest.StartClaimQueryRequest(builder);
+			com.daldedor.studio.contracts.client_query.ClaimQueryRequest.AddKeys(builder, keysOffset);
+			com.daldedor.studio.contracts.client_query.ClaimQueryRequest.AddConfigDocIds(builder, configDocIdsOffset);
+			com.daldedor.studio.contracts.client_query.ClaimQueryRequest.AddInventoryNeeded(builder, request.inventoryNeeded);
+			com.daldedor.studio.contracts.client_query.ClaimQueryRequest.AddWalletNeeded(builder, request.walletNeeded);
+			com.daldedor.studio.contracts.client_query.ClaimQueryRequest.AddContext(builder, contextOffset);
+			var orc = com.daldedor.studio.contracts.client_query.ClaimQueryRequest.EndClaimQueryRequest(builder);
+			builder.Finish(orc.Value);
+		}
+		
+		internal static void Encode(this ProfileQueryRequest request, FlatBufferBuilder builder)
+		{
+			var targetKeyOffset = builder.CreateStringOrNull(request.targetKey);
+			
+			var additionalKeysOffset = default(VectorOffset);
+			if (request.additionalKeys != null)
+			{
+				var entryOffsets = new Offset<com.daldedor.studio.contracts.client_query.AdditionalKeysEntry>[request.additionalKeys.Count];
+				var index = 0;
+				foreach (var entry in request.additionalKeys)
+				{
+					var keyOffset = builder.CreateString(entry.Key);
+					var valueOffset = default(VectorOffset);
+					if (entry.Value != null)
+					{
+						var valueOffsets = new StringOffset[entry.Value.Count];
+						for (var i = 0; i < entry.Value.Count; i++)
+						{
+							var str = entry.Value[i];
+							if (str == null)
+							{
+								throw new ArgumentException("Profile key cannot be null");
+							}
+							
+							valueOffsets[i] = builder.CreateString(str);
+						}
+						valueOffset = com.daldedor.studio.contracts.client_query.AdditionalKeysEntry.CreateValueVector(builder, valueOffsets);
+					}
+					entryOffsets[index++] = com.daldedor.studio.contracts.client_query.AdditionalKeysEntry.CreateAdditionalKeysEntry(builder, keyOffset, valueOffset);
+				}
+				additionalKeysOffset = com.daldedor.studio.contracts.client_query.ProfileQueryRequest.CreateAdditionalKeysVector(builder, entryOffsets);
+			}
+			
+			var contextOffset = builder.CreateByteArrayOrNull(request.context);
+			
+			com.daldedor.studio.contracts.client_query.ProfileQueryRequest.StartProfileQueryRequest(builder);
+			com.daldedor.studio.contracts.client_query.ProfileQueryRequest.AddTargetKey(builder, targetKeyOffset);
+			com.daldedor.studio.contracts.client_query.ProfileQueryRequest.AddAdditionalKeys(builder, additionalKeysOffset);
+			com.daldedor.studio.contracts.client_query.ProfileQueryRequest.AddContext(builder, contextOffset);
+			var orc = com.daldedor.studio.contracts.client_query.ProfileQueryRequest.EndProfileQueryRequest(builder);
+			builder.Finish(orc.Value);
+		}
+		
+		internal static void Encode(this InfoQueryRequest request, FlatBufferBuilder builder)
+		{
+			var contextOffset = builder.CreateByteArrayOrNull(request.context);
+			var orc = com.daldedor.studio.contracts.client_query.InfoQueryRequest.CreateInfoQueryRequest(builder, contextOffset);
 			
 			builder.Finish(orc.Value);
 		}

@@ -1,7 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
-using FlatBuffers;
+using Google.FlatBuffers;
 
 namespace Platform.Sdk.Util
 {

@@ -2,7 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Text;
-using FlatBuffers;
+using Google.FlatBuffers;
 using Platform.Sdk.Models;
 using Platform.Sdk.Models.Account;
 using Platform.Sdk.Models.Commerce;
@@ -81,6 +81,7 @@ namespace Platform.Sdk.Flatbuffers
             { typeof(ProfileDataGetResponse), DecodeProfileDataGetResponse },
             { typeof(QueryResponse), DecodeQueryResponse },
             { typeof(QueryMessage), DecodeQueryMessage },
+            { typeof(ClaimQueryResponse), DecodeClaimQueryResponse },
             { typeof(QueryRouteResponse), DecodeQueryRouteResponse },
             { typeof(DataStoreGetResponse), DecodeDataStoreGetResponse },
             { typeof(DataStorePutResponse), DecodeDataStorePutResponse },
@@ -702,6 +703,19 @@ namespace Platform.Sdk.Flatbuffers
             {
                 message = messageBytes,
                 queryId = table.QueryId
+            };
+        }
+        
+        private static ClaimQueryResponse DecodeClaimQueryResponse(ByteBuffer bytes)
+        {
+            var table = com.daldedor.studio.contracts.client_query.ClaimQueryResponse.GetRootAsClaimQueryResponse(bytes);
+            
+            var resultBytes = CopyByteArray(table.GetResultBytes());
+
+            return new ClaimQueryResponse
+            {
+                result = resultBytes,
+                alreadyClaimed = table.AlreadyClaimed
             };
         }
         #endregion query

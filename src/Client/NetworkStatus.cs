@@ -1,0 +1,10 @@
+namespace Platform.Sdk
+{
+    public enum NetworkStatus
+    {
+        Connected,
+        Reconnecting,
+        ReconnectFailed,
+        Closed
+    }
+}

@@ -1,0 +1,8 @@
+namespace Platform.Sdk
+{
+    public enum SerializationFormat
+    {
+        FlatBuffers,
+        Json
+    }
+}
