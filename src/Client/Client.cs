@@ -3,7 +3,9 @@ using System.Collections.Generic;
 using System.Net;
 using System.Net.Http;
 using Platform.Sdk.Codecs;
+using System.Threading.Tasks;
 using Platform.Sdk.Models;
+using Platform.Sdk.Models.Account;
 using Platform.Sdk.Stomp;
 using Platform.Sdk.Util;
 
@@ -34,8 +36,13 @@ namespace Platform.Sdk
       {
          public void HandleOrThrow(ErrorHandler failure, HttpResponseMessage response, ErrorResponse error)
          {
-            if (failure == null) throw new PlatformException(error, response.StatusCode);
-            failure(error);
+            if (failure != null)
+            {
+               failure(error);
+               return;
+            }
+            // HttpLayer hands an exception thrown here back as the cause of an UnknownClientSideError: throw the original
+            throw error.networkException as PlatformException ?? new PlatformException(error, response.StatusCode);
          }
       }
 
@@ -68,6 +75,103 @@ namespace Platform.Sdk
             builder.WebsocketHeartbeats, builder.WebsocketReceipts, builder.WebsocketMessageLogging,
             status => OnNetworkStatusChange?.Invoke(status), () => OnServerTimeAvailable?.Invoke());
       }
+
+      public string AccountId => _tokenHolder.AccountId;
+      public string App => _tokenHolder.App;
+      public string CurrentRegion => _router.CurrentRegion;
+      public string ServiceGroup => _router.ServiceGroup;
+
+      public void AddAnalyticsHeaders(IDictionary<string, string> headers)
+      {
+         _tokenHolder.AddAnalyticsHeaders(headers);
+      }
+
+      #region sign-in
+
+      /// <summary>
+      /// Signs in the account of this client id, making it when the platform has none.
+      /// </summary>
+      public Task<TokenResponse> Register(ErrorHandler failure = null)
+      {
+         var device = _builder.DeviceInfo;
+         var request = new RegisterRequest(_clientId, _builder.AccessKey, device.DeviceType, device.OsPlatform, device.DeviceId, _builder.ClientVersion);
+         return SignIn("/account/v1/external/register", request, failure);
+      }
+
+      /// <summary>
+      /// Signs in the account of an external identity's auth token (authType: PCAS3, PJWT or PTOK).
+      /// </summary>
+      public Task<TokenResponse> Login(string authToken, string authType, ErrorHandler failure = null)
+      {
+         var device = _builder.DeviceInfo;
+         var request = new LoginRequest(authToken, authType, _builder.AccessKey, device.DeviceType, device.OsPlatform, device.DeviceId, _builder.ClientVersion);
+         return SignIn("/account/v1/external/login", request, failure);
+      }
+
+      /// <summary>
+      /// Links an external identity's auth token to the signed-in account.
+      /// </summary>
+      public Task<TokenResponse> Authenticate(string authToken, string authType, ErrorHandler failure = null)
+      {
+         return SignIn("/account/v1/external/auth", new AuthRequest(authToken, authType), failure);
+      }
+
+      private async Task<TokenResponse> SignIn(string api, object request, ErrorHandler failure)
+      {
+         var response = await Call<TokenResponse>(api, request, failure);
+         if (response != null)
+         {
+            _tokenHolder.Update(new StudioJwt(response.AccessToken), response.AccountData);
+         }
+         return response;
+      }
+
+      #endregion
+
+      /// <summary>
+      /// Calls a platform API; a failure of the routing call before it reaches the call's ErrorHandler too.
+      /// </summary>
+      private async Task<TResponse> Call<TResponse>(string api, object payload, ErrorHandler failure) where TResponse : class
+      {
+         try
+         {
+            return await _httpLayer.CallApiWithRouteAsync<TResponse>(api, payload, failure);
+         }
+         catch (PlatformException e) when (failure != null)
+         {
+            failure(e.Error);
+            return null;
+         }
+      }
+
+      #region routing
+
+      public bool SelectRegion(string region)
+      {
+         return _router.SelectRegion(region);
+      }
+
+      public void SetRegion(string region)
+      {
+         _router.SetRegion(region);
+      }
+
+      public void SetServiceGroup(string serviceGroup)
+      {
+         _router.SetServiceGroup(serviceGroup);
+      }
+
+      public void SelectWebsocketServicePort(string port)
+      {
+         _router.SelectWebsocketServicePort(port);
+      }
+
+      public void RoundRobinWebsocketServicePorts(params string[] ports)
+      {
+         _router.RoundRobinWebsocketServicePorts(ports);
+      }
+
+      #endregion
 
       /// <summary>
       /// Registers the handler of one incoming live-session payload type; the last one registered for a type wins.
