@@ -1,7 +1,9 @@
 // The SDK's example: signs in to the platform at the given URL and prints what it got.
 //   dotnet run --project examples/QuickStart -- http://127.0.0.1:5080 quickstart-access-key
 using System;
+using System.Threading.Tasks;
 using Platform.Sdk;
+using Platform.Sdk.Models.WebSocket;
 
 if (args.Length < 2)
 {
@@ -21,6 +23,13 @@ var client = new ClientBuilder()
 await client.Register();
 Console.WriteLine($"account: {client.AccountId}");
 Console.WriteLine($"region: {client.CurrentRegion}");
+
+var pong = new TaskCompletionSource<PingPayload>();
+client.AddHandler<PingPayload>(ping => pong.TrySetResult(ping));
+await client.Connect();
+client.Send(Commands.Ping, new PingPayload("hello"));
+Console.WriteLine($"pong: {(await pong.Task.WaitAsync(TimeSpan.FromSeconds(10))).message}");
+await client.Disconnect();
 return 0;
 
 class QuietLogger : IClientLogger

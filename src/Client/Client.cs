@@ -6,6 +6,7 @@ using Platform.Sdk.Codecs;
 using System.Threading.Tasks;
 using Platform.Sdk.Models;
 using Platform.Sdk.Models.Account;
+using Platform.Sdk.Models.WebSocket;
 using Platform.Sdk.Stomp;
 using Platform.Sdk.Util;
 
@@ -122,6 +123,11 @@ namespace Platform.Sdk
          if (response != null)
          {
             _tokenHolder.Update(new StudioJwt(response.AccessToken), response.AccountData);
+            if (IsConnected)
+            {
+               _websocket.SendCommand(Commands.Refresh, new SessionUpdatePayload(response.AccessToken));
+               StartSessionIfChanged();
+            }
          }
          return response;
       }
@@ -169,6 +175,72 @@ namespace Platform.Sdk
       public void RoundRobinWebsocketServicePorts(params string[] ports)
       {
          _router.RoundRobinWebsocketServicePorts(ports);
+      }
+
+      #endregion
+
+      #region live session
+
+      public bool IsConnected => _websocket.IsConnected;
+
+      /// <summary>
+      /// The platform's time: the last heartbeat's server time plus the time since; null before the first heartbeat.
+      /// </summary>
+      public DateTime? ServerTime
+      {
+         get
+         {
+            var stopwatch = _websocket.ServerTimeStopwatch;
+            if (stopwatch == null) return null;
+            return DateTimeOffset.FromUnixTimeMilliseconds(_websocket.ServerTimeEpochMillis + stopwatch.ElapsedMilliseconds).UtcDateTime;
+         }
+      }
+
+      /// <summary>
+      /// Opens the live session with the signed-in account's token; starts the play session on the platform when it is new.
+      /// </summary>
+      public async Task Connect()
+      {
+         await _websocket.OpenAsync();
+         // leave the websocket monitor's thread, which completed the open, to its own work
+         await Task.Yield();
+         StartSessionIfChanged();
+      }
+
+      public Task Disconnect()
+      {
+         return _websocket.CloseAsync();
+      }
+
+      public void Send<T>(Command<T> command, T body) where T : class
+      {
+         _websocket.SendCommand(command, body);
+      }
+
+      public void SimulateDisconnect()
+      {
+         _websocket.SimulateDisconnect();
+      }
+
+      public void DumpState()
+      {
+         _websocket.DumpState();
+      }
+
+      private void StartSessionIfChanged()
+      {
+         if (!_tokenHolder.CheckIfSessionChanged()) return;
+
+         var device = _builder.DeviceInfo;
+         var sessionStart = new SessionStart(_tokenHolder.AccountData)
+            .WithField("device_id", device.DeviceId)
+            .WithField("device_type", device.DeviceType)
+            .WithField("os_platform", device.OsPlatform);
+         foreach (var field in _builder.SessionFields)
+         {
+            sessionStart.WithField(field.Key, field.Value);
+         }
+         _websocket.SendCommand(Commands.SessionStart, sessionStart);
       }
 
       #endregion

@@ -56,7 +56,8 @@ public static class Accounts
                 var account = platform.Accounts.GetValueOrDefault(id);
                 return account == null ? Results.NotFound() : Results.Text(JObject.FromObject(new
                 {
-                    account.Id, account.ClientId, account.External?.ExternalId, account.PlaySessionId, account.LastServiceGroup
+                    account.Id, account.ClientId, account.External?.ExternalId, account.PlaySessionId, account.LastServiceGroup,
+                    account.WebsocketPorts, account.SessionFields, account.SessionAccountData, account.Refreshes
                 }).ToString(), Wire.Json);
             }
         });

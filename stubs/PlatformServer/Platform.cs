@@ -27,6 +27,10 @@ public class Account
     public string PlaySessionId;
     public int SignIns;
     public string LastServiceGroup;
+    public List<int> WebsocketPorts = new();
+    public Dictionary<string, string> SessionFields;
+    public string SessionAccountData;
+    public int Refreshes;
 }
 
 /// <summary>A signed-in call: the account of its bearer token, and the format it speaks.</summary>
