@@ -2,6 +2,7 @@
 //   dotnet run --project examples/QuickStart -- http://127.0.0.1:5080 quickstart-access-key
 using System;
 using Platform.Sdk;
+using Platform.Sdk.Models.Client;
 
 if (args.Length < 2)
 {
@@ -21,6 +22,8 @@ var client = new ClientBuilder()
 await client.Register();
 Console.WriteLine($"account: {client.AccountId}");
 Console.WriteLine($"region: {client.CurrentRegion}");
+await client.SaveData(new DataStoreItem("greeting", "hello, platform"));
+Console.WriteLine($"data: {(await client.GetData("greeting")).AsString()}");
 return 0;
 
 class QuietLogger : IClientLogger

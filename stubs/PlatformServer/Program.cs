@@ -14,5 +14,6 @@ var seedFile = app.Configuration["seed"] ?? Path.Combine(AppContext.BaseDirector
 var platform = new Platform(JObject.Parse(File.ReadAllText(seedFile)));
 
 Accounts.Map(app, platform);
+UserData.Map(app, platform);
 
 app.Run();
