@@ -4,6 +4,7 @@ using System;
 using System.Threading.Tasks;
 using Platform.Sdk;
 using Platform.Sdk.Models.WebSocket;
+using Platform.Sdk.Models.Client;
 
 if (args.Length < 2)
 {
@@ -23,6 +24,8 @@ var client = new ClientBuilder()
 await client.Register();
 Console.WriteLine($"account: {client.AccountId}");
 Console.WriteLine($"region: {client.CurrentRegion}");
+await client.SaveData(new DataStoreItem("greeting", "hello, platform"));
+Console.WriteLine($"data: {(await client.GetData("greeting")).AsString()}");
 
 var pong = new TaskCompletionSource<PingPayload>();
 client.AddHandler<PingPayload>(ping => pong.TrySetResult(ping));

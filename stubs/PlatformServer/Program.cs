@@ -15,5 +15,6 @@ var platform = new Platform(JObject.Parse(File.ReadAllText(seedFile)));
 
 Accounts.Map(app, platform);
 Live.Map(app, platform);
+UserData.Map(app, platform);
 
 app.Run();
