@@ -219,7 +219,7 @@ public static class UserData
     }
 
     /// <summary>The owner (the caller when none is named) and that account's profile, the seed's defaults at first.</summary>
-    static (string, List<ProfileDefault>) ProfileOf(Platform platform, Call call, string owner)
+    public static (string, List<ProfileDefault>) ProfileOf(Platform platform, Call call, string owner)
     {
         var account = string.IsNullOrEmpty(owner) ? call.Account : platform.Find(owner);
         return (account.Id, Of(Profiles, account.Id, () => _seed.Profile.Select(p => new ProfileDefault { Key = p.Key, Data = p.Data, Version = p.Version, Private = p.Private }).ToList()));

@@ -1,0 +1,187 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Threading.Tasks;
+using Platform.Sdk.Models;
+using Platform.Sdk.Models.Friend;
+using Platform.Sdk.Models.Inbox;
+using Platform.Sdk.Models.WebSocket;
+using Xunit;
+
+namespace Platform.Sdk.Tests
+{
+    // each test signs in its own pair of seed external users: the stand-in keeps one account per external user
+    [Collection("platform")]
+    public class SocialTests
+    {
+        // "email" is a private profile key: a friend's entry leaves it out
+        private static readonly string[] Keys = { "avatar", "email" };
+
+        private readonly PlatformFixture _platform;
+
+        public SocialTests(PlatformFixture platform)
+        {
+            _platform = platform;
+        }
+
+        private async Task<Client> SignedIn(string user)
+        {
+            var client = _platform.Builder().Create(Guid.NewGuid().ToString());
+            await client.Login("token-" + user, "PTOK");
+            return client;
+        }
+
+        // the stand-in counts a session once it reads frames from it: a ping's answer shows that
+        private static async Task Connected(Client client)
+        {
+            var pong = new TaskCompletionSource<PingPayload>(TaskCreationOptions.RunContinuationsAsynchronously);
+            client.AddHandler<PingPayload>(ping => pong.TrySetResult(ping));
+            await client.Connect();
+            client.Send(Commands.Ping, new PingPayload("online"));
+            await pong.Task.WaitAsync(TimeSpan.FromSeconds(10));
+        }
+
+        private static IEnumerable<string> Profile(List<FriendProfileData> data) => data.Select(p => $"{p.key}:{p.data}:{p.version}");
+
+        [Fact]
+        public async Task FriendRequestIsSeenBothWaysAcceptedListedAndRemoved()
+        {
+            var dave = await SignedIn("dave");
+            var erin = await SignedIn("erin");
+            ErrorResponse error = null;
+            Assert.Null(await dave.SendFriendRequest("token-erin", erin.AccountId, e => error = e));
+            Assert.Equal(ErrorCodes.FriendInvalidExternalAuthentication, error.FirstError.code);
+
+            var sent = await dave.SendFriendRequest("token-dave", erin.AccountId);
+            var incoming = (await erin.GetAllFriendRequests("token-erin", Keys)).incomingFriendRequests.Single();
+            Assert.Equal((sent.message, dave.AccountId, "Dave"), (incoming.friendRequestId, incoming.friendAccountId, incoming.friendScreenName));
+            Assert.Equal(new[] { "avatar:red-fox:1" }, Profile(incoming.friendProfileData));
+            var own = await dave.GetAllFriendRequests("token-dave", Keys);
+            Assert.Empty(own.incomingFriendRequests);
+            Assert.Equal((sent.message, erin.AccountId, "Erin"), own.outgoingFriendRequests.Select(r => (r.friendRequestId, r.friendAccountId, r.friendScreenName)).Single());
+
+            Assert.Null(await dave.AcceptFriendRequest("token-dave", erin.AccountId, e => error = e));
+            Assert.Equal(ErrorCodes.FriendFriendRequestNotFound, error.FirstError.code);
+            var accepted = await erin.AcceptFriendRequest("token-erin", dave.AccountId);
+            Assert.Empty((await dave.GetAllFriendRequests("token-dave", Keys)).outgoingFriendRequests);
+
+            await Connected(erin);
+            var friend = (await dave.GetAllFriends("token-dave", Keys)).friendInfos.Single();
+            Assert.Equal((accepted.message, erin.AccountId, "Erin", true), (friend.friendshipId, friend.friendAccountId, friend.friendScreenName, friend.isOnline));
+            Assert.Equal(new[] { "avatar:red-fox:1" }, Profile(friend.friendProfileData));
+            Assert.Equal(erin.AccountId, friend.signedAccountId.accountId);
+            Assert.NotEmpty(friend.signedAccountId.signature);
+            friend = (await erin.GetAllFriends("token-erin", Keys)).friendInfos.Single();
+            Assert.Equal((accepted.message, dave.AccountId, false), (friend.friendshipId, friend.friendAccountId, friend.isOnline));
+            await erin.Disconnect();
+
+            Assert.NotNull(await dave.RemoveFriend("token-dave", erin.AccountId));
+            Assert.Empty((await erin.GetAllFriends("token-erin", Keys)).friendInfos);
+            Assert.Null(await dave.RemoveFriend("token-dave", erin.AccountId, e => error = e));
+            Assert.Equal(ErrorCodes.FriendFriendshipNotFound, error.FirstError.code);
+        }
+
+        [Fact]
+        public async Task RejectedRequestIsGone()
+        {
+            var frank = await SignedIn("frank");
+            var grace = await SignedIn("grace");
+            await frank.SendFriendRequest("token-frank", grace.AccountId);
+
+            Assert.NotNull(await grace.RejectFriendRequest("token-grace", frank.AccountId));
+            Assert.Empty((await grace.GetAllFriendRequests("token-grace", Keys)).incomingFriendRequests);
+            Assert.Empty((await frank.GetAllFriendRequests("token-frank", Keys)).outgoingFriendRequests);
+            Assert.Empty((await frank.GetAllFriends("token-frank", Keys)).friendInfos);
+            ErrorResponse error = null;
+            Assert.Null(await grace.RejectFriendRequest("token-grace", frank.AccountId, e => error = e));
+            Assert.Equal(ErrorCodes.FriendFriendRequestNotFound, error.FirstError.code);
+        }
+
+        [Fact]
+        public async Task BlockHidesAndRefusesRequestsUntilUnblocked()
+        {
+            var heidi = await SignedIn("heidi");
+            var ivan = await SignedIn("ivan");
+            await ivan.SendFriendRequest("token-ivan", heidi.AccountId);
+
+            await heidi.BlockUser("token-heidi", ivan.AccountId, "Ivan");
+            Assert.Empty((await heidi.GetAllFriendRequests("token-heidi", Keys)).incomingFriendRequests);
+            var blocked = (await heidi.GetAllBlocked("token-heidi")).blockedInfos.Single();
+            Assert.Equal((ivan.AccountId, "Ivan"), (blocked.blockedAccountId, blocked.blockedScreenName));
+            ErrorResponse error = null;
+            Assert.Null(await ivan.SendFriendRequest("token-ivan", heidi.AccountId, e => error = e));
+            Assert.Equal(ErrorCodes.FriendExternalServiceBadRequest, error.FirstError.code);
+
+            Assert.Null(await heidi.UnblockUser("token-heidi", heidi.AccountId, e => error = e));
+            Assert.Equal(ErrorCodes.FriendCannotUnblockYourself, error.FirstError.code);
+            await heidi.UnblockUser("token-heidi", ivan.AccountId);
+            Assert.Empty((await heidi.GetAllBlocked("token-heidi")).blockedInfos);
+            await ivan.SendFriendRequest("token-ivan", heidi.AccountId);
+            Assert.Equal(ivan.AccountId, (await heidi.GetAllFriendRequests("token-heidi", Keys)).incomingFriendRequests.Single().friendAccountId);
+        }
+
+        [Fact]
+        public async Task FriendIsOnlineWhileConnected()
+        {
+            var judy = await SignedIn("judy");
+            var mallory = await SignedIn("mallory");
+            await judy.SendFriendRequest("token-judy", mallory.AccountId);
+            await mallory.AcceptFriendRequest("token-mallory", judy.AccountId);
+
+            Assert.False((await judy.GetFriendOnlineStatus("token-judy", mallory.AccountId)).isOnline);
+            await Connected(mallory);
+            var status = await judy.GetFriendOnlineStatus("token-judy", mallory.AccountId);
+            Assert.Equal((true, mallory.AccountId), (status.isOnline, status.friendPtcsAccountGuid));
+            await mallory.Disconnect();
+            await LiveSessionTests.Until(() => !judy.GetFriendOnlineStatus("token-judy", mallory.AccountId).Result.isOnline, "offline");
+        }
+
+        [Fact]
+        public async Task FriendRequestNotifiesAndMessageIsMarkedReceivedAndSeen()
+        {
+            var niaj = await SignedIn("niaj");
+            var olivia = await SignedIn("olivia");
+            var notified = new TaskCompletionSource<UpdatedInboxNotification>(TaskCreationOptions.RunContinuationsAsynchronously);
+            olivia.AddHandler<UpdatedInboxNotification>(n => notified.TrySetResult(n));
+            await Connected(olivia);
+
+            var sent = await niaj.SendFriendRequest("token-niaj", olivia.AccountId);
+            var id = (await notified.Task.WaitAsync(TimeSpan.FromSeconds(10))).messageId;
+            await olivia.Disconnect();
+            var message = (await olivia.GetInboxMessage(id)).inboxMessageInfo;
+            Assert.Equal((InboxMessageType.FRIEND_REQUEST, niaj.AccountId, olivia.AccountId, sent.message, "Niaj"),
+                (message.type, message.senderId, message.recipientId, message.data["friendRequestId"], message.data["screenName"]));
+            Assert.Equal((0L, 0L), (message.receivedOn, message.seenOn));
+
+            await olivia.MarkInboxMessageReceived(id);
+            message = (await olivia.GetInboxMessage(id)).inboxMessageInfo;
+            Assert.InRange(message.receivedOn, message.createdOn, message.expiresOn);
+            Assert.Equal(0, message.seenOn);
+            await olivia.MarkInboxMessageSeen(id);
+            Assert.InRange((await olivia.GetInboxMessage(id)).inboxMessageInfo.seenOn, message.receivedOn, message.expiresOn);
+
+            ErrorResponse error = null;
+            Assert.Null(await olivia.GetInboxMessage("no-such-message", e => error = e));
+            Assert.Equal(ErrorCodes.InboxBadMessageId, error.FirstError.code);
+        }
+
+        [Fact]
+        public async Task LatestMessagesComeNewestFirstInPages()
+        {
+            var peggy = await SignedIn("peggy");
+            var rupert = await SignedIn("rupert");
+            var requests = new List<string>();
+            for (var i = 0; i < 3; i++)
+            {
+                requests.Insert(0, (await peggy.SendFriendRequest("token-peggy", rupert.AccountId)).message);
+                await rupert.RejectFriendRequest("token-rupert", peggy.AccountId);
+            }
+
+            var first = await rupert.GetLatestInboxMessages();
+            Assert.Equal((2, true), (first.inboxMessages.Count, first.hasMoreMessages));
+            var second = await rupert.GetLatestInboxMessages(first.paginationContinueKey);
+            Assert.Equal((1, false, (string) null), (second.inboxMessages.Count, second.hasMoreMessages, second.paginationContinueKey));
+            Assert.Equal(requests, first.inboxMessages.Concat(second.inboxMessages).Select(m => m.data["friendRequestId"]));
+        }
+    }
+}
