@@ -90,16 +90,18 @@ public static class Live
                 Account = account, Port = http.Connection.LocalPort,
                 Format = http.Request.Headers["Message-Content-Type"].ToString() == Wire.Json ? Wire.Json : Wire.FlatBuffers
             };
-            using var socket = await http.WebSockets.AcceptWebSocketAsync();
-            lock (platform.Lock) account.WebsocketPorts.Add(session.Port);
-            var writer = Task.Run(async () =>
-            {
-                await foreach (var frame in session.Outgoing.Reader.ReadAllAsync())
-                    await socket.SendAsync(frame, WebSocketMessageType.Binary, true, CancellationToken.None);
-            });
+            // online from the upgrade on: what is pushed meanwhile waits in the session's queue
             lock (Sessions) Sessions.Add(session);
+            var writer = Task.CompletedTask;
             try
             {
+                using var socket = await http.WebSockets.AcceptWebSocketAsync();
+                lock (platform.Lock) account.WebsocketPorts.Add(session.Port);
+                writer = Task.Run(async () =>
+                {
+                    await foreach (var frame in session.Outgoing.Reader.ReadAllAsync())
+                        await socket.SendAsync(frame, WebSocketMessageType.Binary, true, CancellationToken.None);
+                });
                 await Receive(platform, socket, session);
             }
             finally

@@ -31,16 +31,6 @@ namespace Platform.Sdk.Tests
             return client;
         }
 
-        // the stand-in counts a session once it reads frames from it: a ping's answer shows that
-        private static async Task Connected(Client client)
-        {
-            var pong = new TaskCompletionSource<PingPayload>(TaskCreationOptions.RunContinuationsAsynchronously);
-            client.AddHandler<PingPayload>(ping => pong.TrySetResult(ping));
-            await client.Connect();
-            client.Send(Commands.Ping, new PingPayload("online"));
-            await pong.Task.WaitAsync(TimeSpan.FromSeconds(10));
-        }
-
         private static IEnumerable<string> Profile(List<FriendProfileData> data) => data.Select(p => $"{p.key}:{p.data}:{p.version}");
 
         [Fact]
@@ -65,7 +55,7 @@ namespace Platform.Sdk.Tests
             var accepted = await erin.AcceptFriendRequest("token-erin", dave.AccountId);
             Assert.Empty((await dave.GetAllFriendRequests("token-dave", Keys)).outgoingFriendRequests);
 
-            await Connected(erin);
+            await erin.Connect();
             var friend = (await dave.GetAllFriends("token-dave", Keys)).friendInfos.Single();
             Assert.Equal((accepted.message, erin.AccountId, "Erin", true), (friend.friendshipId, friend.friendAccountId, friend.friendScreenName, friend.isOnline));
             Assert.Equal(new[] { "avatar:red-fox:1" }, Profile(friend.friendProfileData));
@@ -129,7 +119,7 @@ namespace Platform.Sdk.Tests
             await mallory.AcceptFriendRequest("token-mallory", judy.AccountId);
 
             Assert.False((await judy.GetFriendOnlineStatus("token-judy", mallory.AccountId)).isOnline);
-            await Connected(mallory);
+            await mallory.Connect();
             var status = await judy.GetFriendOnlineStatus("token-judy", mallory.AccountId);
             Assert.Equal((true, mallory.AccountId), (status.isOnline, status.friendPtcsAccountGuid));
             await mallory.Disconnect();
@@ -143,7 +133,7 @@ namespace Platform.Sdk.Tests
             var olivia = await SignedIn("olivia");
             var notified = new TaskCompletionSource<UpdatedInboxNotification>(TaskCreationOptions.RunContinuationsAsynchronously);
             olivia.AddHandler<UpdatedInboxNotification>(n => notified.TrySetResult(n));
-            await Connected(olivia);
+            await olivia.Connect();
 
             var sent = await niaj.SendFriendRequest("token-niaj", olivia.AccountId);
             var id = (await notified.Task.WaitAsync(TimeSpan.FromSeconds(10))).messageId;
