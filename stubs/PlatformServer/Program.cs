@@ -14,6 +14,7 @@ var seedFile = app.Configuration["seed"] ?? Path.Combine(AppContext.BaseDirector
 var platform = new Platform(JObject.Parse(File.ReadAllText(seedFile)));
 
 Accounts.Map(app, platform);
+Commerce.Map(app, platform);
 Live.Map(app, platform);
 UserData.Map(app, platform);
 

@@ -55,13 +55,13 @@ public static class UserData
 
     static Seed _seed = new();
 
-    // state per account id (wallets and inventories are shared with the other stand-in services)
+    // state per account id (wallets, inventories and collections are shared with the other stand-in services)
     public static readonly Dictionary<string, Dictionary<string, long>> Wallets = new();
     public static readonly Dictionary<string, List<CountedItemT>> Inventories = new();
     public static readonly Dictionary<string, long> InventoryVersions = new();
     static readonly Dictionary<string, Dictionary<string, StoredData>> Stores = new();
     static readonly Dictionary<string, List<ProfileDefault>> Profiles = new();
-    static readonly Dictionary<string, List<CollectionDetailT>> Collections = new();
+    public static readonly Dictionary<string, List<CollectionDetailT>> Collections = new();
     // invoice ids of the migration, per external user
     static readonly Dictionary<string, List<string>> Migrations = new();
 
