@@ -15,6 +15,7 @@ var platform = new Platform(JObject.Parse(File.ReadAllText(seedFile)));
 
 Accounts.Map(app, platform);
 Social.Map(app, platform);
+Game.Map(app, platform);
 Live.Map(app, platform);
 UserData.Map(app, platform);
 

@@ -230,7 +230,7 @@ public static class UserData
         Owner = owner, Profile = values.Select(p => new ProfileKeyValueT { Key = p.Key, Data = p.Data, Version = p.Version }).ToList()
     };
 
-    static GetConfigDocumentResponseT Document(GetConfigDocumentRequestT request)
+    public static GetConfigDocumentResponseT Document(GetConfigDocumentRequestT request)
     {
         var document = _seed.ConfigDocuments.FirstOrDefault(d => d.Id == request.Id)
                        ?? throw new ApiError(ConfigDocumentNotFound, "unknown config document " + request.Id, 404);
