@@ -3,9 +3,12 @@
 using System.Reflection;
 using Google.FlatBuffers;
 using Newtonsoft.Json;
-using Newtonsoft.Json.Converters;
 using Newtonsoft.Json.Linq;
+using Newtonsoft.Json.Serialization;
 using com.daldedor.studio.contracts.base_payload;
+using com.daldedor.studio.contracts.client_commerce;
+using com.daldedor.studio.contracts.client_friend;
+using com.daldedor.studio.contracts.client_user;
 
 namespace PlatformServer;
 
@@ -26,10 +29,30 @@ public static class Wire
     public const string FlatBuffers = "application/x-flatbuffers";
     public const string Json = "application/json";
 
+    /// <summary>
+    /// The platform's JSON is the SDK models' JSON, while the object API classes follow the schemas; so in JSON enums
+    /// are numbers (as the SDK writes them), bytes base64, a list of key/value entries an object, an EmbeddedJson
+    /// field's JSON text the object it holds, and a Renamed property has the SDK model's name.
+    /// </summary>
     static readonly JsonSerializerSettings Settings = new()
     {
         NullValueHandling = NullValueHandling.Ignore,
-        Converters = { new StringEnumConverter(), new ByteListConverter() }
+        ContractResolver = new ModelNames(),
+        Converters = { new ByteListConverter(), new EntryListConverter(), new EnumConverter() }
+    };
+
+    static readonly Dictionary<(Type, string), string> Renamed = new()
+    {
+        [(typeof(UserDataWriteResponseT), "Version")] = "newVersion",
+        [(typeof(GetFriendOnlineStatusResponseT), "Online")] = "isOnline",
+        [(typeof(GetFriendOnlineStatusResponseT), "DorbevioAccountGuid")] = "friendFriendPtcsGuid",
+        [(typeof(PurchaseShopOfferingsResponseT), "Status")] = "purchaseStatus"
+    };
+
+    static readonly HashSet<(Type, string)> EmbeddedJson = new()
+    {
+        (typeof(PurchaseUpdateNotificationT), "IapProperties"),
+        (typeof(InAppPurchaseValidationNotificationT), "IapProperties")
     };
 
     /// <summary>The object API's table (struct) of an object API class XT.</summary>
@@ -57,6 +80,82 @@ public static class Wire
 
     public static ErrorResponseT Error(int code, string message) =>
         new() { Errors = new List<ServiceErrorT> { new() { Code = code, Message = message } } };
+
+    /// <summary>The Renamed properties under the SDK model's name; the EmbeddedJson ones as the JSON they hold.</summary>
+    class ModelNames : DefaultContractResolver
+    {
+        protected override JsonProperty CreateProperty(MemberInfo member, MemberSerialization memberSerialization)
+        {
+            var property = base.CreateProperty(member, memberSerialization);
+            var key = (member.DeclaringType, member.Name);
+            if (Renamed.TryGetValue(key, out var name)) property.PropertyName = name;
+            if (EmbeddedJson.Contains(key)) property.Converter = new EmbeddedJsonConverter();
+            return property;
+        }
+    }
+
+    class EmbeddedJsonConverter : JsonConverter<string>
+    {
+        public override void WriteJson(JsonWriter writer, string value, JsonSerializer serializer) => writer.WriteRawValue(value);
+
+        public override string ReadJson(JsonReader reader, Type objectType, string existingValue, bool hasExistingValue, JsonSerializer serializer) =>
+            JToken.Load(reader).ToString(Formatting.None);
+    }
+
+    /// <summary>A list of a table with just a key and a value (ConfigValueEntry, InboxDataEntry ...) is a JSON object.</summary>
+    class EntryListConverter : JsonConverter
+    {
+        static (PropertyInfo Key, PropertyInfo Value) Entry(Type list)
+        {
+            var entry = list.IsGenericType && list.GetGenericTypeDefinition() == typeof(List<>) ? list.GetGenericArguments()[0] : null;
+            return entry?.GetProperties().Length == 2 ? (entry.GetProperty("Key"), entry.GetProperty("Value")) : default;
+        }
+
+        public override bool CanConvert(Type objectType) => Entry(objectType) is { Key: not null, Value: not null };
+
+        public override void WriteJson(JsonWriter writer, object value, JsonSerializer serializer)
+        {
+            var (key, val) = Entry(value.GetType());
+            writer.WriteStartObject();
+            foreach (var entry in (System.Collections.IList) value)
+            {
+                writer.WritePropertyName((string) key.GetValue(entry));
+                serializer.Serialize(writer, val.GetValue(entry));
+            }
+            writer.WriteEndObject();
+        }
+
+        public override object ReadJson(JsonReader reader, Type objectType, object existingValue, JsonSerializer serializer)
+        {
+            var (key, val) = Entry(objectType);
+            var list = (System.Collections.IList) Activator.CreateInstance(objectType);
+            foreach (var (name, value) in JObject.Load(reader))
+            {
+                var entry = Activator.CreateInstance(key.DeclaringType);
+                key.SetValue(entry, name);
+                val.SetValue(entry, value.ToObject(val.PropertyType, serializer));
+                list.Add(entry);
+            }
+            return list;
+        }
+    }
+
+    /// <summary>
+    /// Enums are read from numbers or names; a name that the schema's enum lacks (the SDK's device type is free text)
+    /// reads as the enum's first value, as the SDK's FlatBuffers encoder reads it. They are written as numbers.
+    /// </summary>
+    class EnumConverter : JsonConverter
+    {
+        public override bool CanConvert(Type objectType) => objectType.IsEnum;
+
+        public override bool CanWrite => false;
+
+        public override void WriteJson(JsonWriter writer, object value, JsonSerializer serializer) => throw new NotSupportedException();
+
+        public override object ReadJson(JsonReader reader, Type objectType, object existingValue, JsonSerializer serializer) =>
+            reader.TokenType != JsonToken.String ? Enum.ToObject(objectType, reader.Value!)
+            : Enum.TryParse(objectType, (string) reader.Value, false, out var value) ? value : Activator.CreateInstance(objectType);
+    }
 
     /// <summary>SDK models carry bytes as byte[] (base64 in JSON); the object API as List&lt;byte&gt;.</summary>
     class ByteListConverter : JsonConverter<List<byte>>

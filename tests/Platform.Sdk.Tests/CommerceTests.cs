@@ -37,10 +37,12 @@ namespace Platform.Sdk.Tests
             return await pushed.Task.WaitAsync(TimeSpan.FromSeconds(10));
         }
 
-        [Fact]
-        public async Task PurchaseOfTwoOfferingsPaysFromTheWalletAndIsInvoicedAndNotified()
+        [Theory]
+        [InlineData(SerializationFormat.FlatBuffers)]
+        [InlineData(SerializationFormat.Json)]
+        public async Task PurchaseOfTwoOfferingsPaysFromTheWalletAndIsInvoicedAndNotified(SerializationFormat format)
         {
-            var client = await _platform.Registered();
+            var client = await _platform.Registered(format);
             await client.Connect();
             var offerings = (await client.GetActiveShopOfferings()).shopOfferingInfos;
             Assert.Equal(new[] { "gem-pouch", "booster" }, offerings.Select(o => o.shopOfferingId));
@@ -102,10 +104,12 @@ namespace Platform.Sdk.Tests
             await client.Disconnect();
         }
 
-        [Fact]
-        public async Task PaidInAppPurchasesOfEachStoreAreFulfilledOnce()
+        [Theory]
+        [InlineData(SerializationFormat.FlatBuffers)]
+        [InlineData(SerializationFormat.Json)]
+        public async Task PaidInAppPurchasesOfEachStoreAreFulfilledOnce(SerializationFormat format)
         {
-            var client = await _platform.Registered();
+            var client = await _platform.Registered(format);
             await client.Connect();
             var receipt = "{\"bundleId\":\"com.example.game\",\"productId\":\"gems-100\",\"transactionId\":\"" + Guid.NewGuid() + "\"}";
             var googleToken = "gp-" + Guid.NewGuid();

@@ -24,9 +24,9 @@ namespace Platform.Sdk.Tests
             _platform = platform;
         }
 
-        private async Task<Client> SignedIn(string user)
+        private async Task<Client> SignedIn(string user, SerializationFormat format = SerializationFormat.FlatBuffers)
         {
-            var client = _platform.Builder().Create(Guid.NewGuid().ToString());
+            var client = _platform.Builder(format).Create(Guid.NewGuid().ToString());
             await client.Login("token-" + user, "PTOK");
             return client;
         }
@@ -110,48 +110,52 @@ namespace Platform.Sdk.Tests
             Assert.Equal(ivan.AccountId, (await heidi.GetAllFriendRequests("token-heidi", Keys)).incomingFriendRequests.Single().friendAccountId);
         }
 
-        [Fact]
-        public async Task FriendIsOnlineWhileConnected()
+        [Theory]
+        [InlineData(SerializationFormat.FlatBuffers, "judy", "mallory")]
+        [InlineData(SerializationFormat.Json, "sybil", "trent")]
+        public async Task FriendIsOnlineWhileConnected(SerializationFormat format, string user, string friendUser)
         {
-            var judy = await SignedIn("judy");
-            var mallory = await SignedIn("mallory");
-            await judy.SendFriendRequest("token-judy", mallory.AccountId);
-            await mallory.AcceptFriendRequest("token-mallory", judy.AccountId);
+            var client = await SignedIn(user, format);
+            var friend = await SignedIn(friendUser, format);
+            await client.SendFriendRequest("token-" + user, friend.AccountId);
+            await friend.AcceptFriendRequest("token-" + friendUser, client.AccountId);
 
-            Assert.False((await judy.GetFriendOnlineStatus("token-judy", mallory.AccountId)).isOnline);
-            await mallory.Connect();
-            var status = await judy.GetFriendOnlineStatus("token-judy", mallory.AccountId);
-            Assert.Equal((true, mallory.AccountId), (status.isOnline, status.friendPtcsAccountGuid));
-            await mallory.Disconnect();
-            await LiveSessionTests.Until(() => !judy.GetFriendOnlineStatus("token-judy", mallory.AccountId).Result.isOnline, "offline");
+            Assert.False((await client.GetFriendOnlineStatus("token-" + user, friend.AccountId)).isOnline);
+            await friend.Connect();
+            var status = await client.GetFriendOnlineStatus("token-" + user, friend.AccountId);
+            Assert.Equal((true, friend.AccountId), (status.isOnline, status.friendPtcsAccountGuid));
+            await friend.Disconnect();
+            await LiveSessionTests.Until(() => !client.GetFriendOnlineStatus("token-" + user, friend.AccountId).Result.isOnline, "offline");
         }
 
-        [Fact]
-        public async Task FriendRequestNotifiesAndMessageIsMarkedReceivedAndSeen()
+        [Theory]
+        [InlineData(SerializationFormat.FlatBuffers, "niaj", "olivia")]
+        [InlineData(SerializationFormat.Json, "victor", "walter")]
+        public async Task FriendRequestNotifiesAndMessageIsMarkedReceivedAndSeen(SerializationFormat format, string senderUser, string recipientUser)
         {
-            var niaj = await SignedIn("niaj");
-            var olivia = await SignedIn("olivia");
+            var sender = await SignedIn(senderUser, format);
+            var recipient = await SignedIn(recipientUser, format);
             var notified = new TaskCompletionSource<UpdatedInboxNotification>(TaskCreationOptions.RunContinuationsAsynchronously);
-            olivia.AddHandler<UpdatedInboxNotification>(n => notified.TrySetResult(n));
-            await olivia.Connect();
+            recipient.AddHandler<UpdatedInboxNotification>(n => notified.TrySetResult(n));
+            await recipient.Connect();
 
-            var sent = await niaj.SendFriendRequest("token-niaj", olivia.AccountId);
+            var sent = await sender.SendFriendRequest("token-" + senderUser, recipient.AccountId);
             var id = (await notified.Task.WaitAsync(TimeSpan.FromSeconds(10))).messageId;
-            await olivia.Disconnect();
-            var message = (await olivia.GetInboxMessage(id)).inboxMessageInfo;
-            Assert.Equal((InboxMessageType.FRIEND_REQUEST, niaj.AccountId, olivia.AccountId, sent.message, "Niaj"),
+            await recipient.Disconnect();
+            var message = (await recipient.GetInboxMessage(id)).inboxMessageInfo;
+            Assert.Equal((InboxMessageType.FRIEND_REQUEST, sender.AccountId, recipient.AccountId, sent.message, char.ToUpper(senderUser[0]) + senderUser.Substring(1)),
                 (message.type, message.senderId, message.recipientId, message.data["friendRequestId"], message.data["screenName"]));
             Assert.Equal((0L, 0L), (message.receivedOn, message.seenOn));
 
-            await olivia.MarkInboxMessageReceived(id);
-            message = (await olivia.GetInboxMessage(id)).inboxMessageInfo;
+            await recipient.MarkInboxMessageReceived(id);
+            message = (await recipient.GetInboxMessage(id)).inboxMessageInfo;
             Assert.InRange(message.receivedOn, message.createdOn, message.expiresOn);
             Assert.Equal(0, message.seenOn);
-            await olivia.MarkInboxMessageSeen(id);
-            Assert.InRange((await olivia.GetInboxMessage(id)).inboxMessageInfo.seenOn, message.receivedOn, message.expiresOn);
+            await recipient.MarkInboxMessageSeen(id);
+            Assert.InRange((await recipient.GetInboxMessage(id)).inboxMessageInfo.seenOn, message.receivedOn, message.expiresOn);
 
             ErrorResponse error = null;
-            Assert.Null(await olivia.GetInboxMessage("no-such-message", e => error = e));
+            Assert.Null(await recipient.GetInboxMessage("no-such-message", e => error = e));
             Assert.Equal(ErrorCodes.InboxBadMessageId, error.FirstError.code);
         }
 

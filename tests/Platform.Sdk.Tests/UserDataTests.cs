@@ -20,10 +20,12 @@ namespace Platform.Sdk.Tests
             _platform = platform;
         }
 
-        [Fact]
-        public async Task DataStoreSavesWithVersionsAndOverwrites()
+        [Theory]
+        [InlineData(SerializationFormat.FlatBuffers)]
+        [InlineData(SerializationFormat.Json)]
+        public async Task DataStoreSavesWithVersionsAndOverwrites(SerializationFormat format)
         {
-            var client = await _platform.Registered();
+            var client = await _platform.Registered(format);
             ErrorResponse error = null;
             Assert.Null(await client.GetData("deck", e => error = e));
             Assert.Equal(ErrorCodes.UserUnknownKey, error.FirstError.code);
@@ -64,10 +66,12 @@ namespace Platform.Sdk.Tests
             Assert.Equal(ErrorCodes.ProfileUnknownKey, error.FirstError.code);
         }
 
-        [Fact]
-        public async Task ConfigDocumentsOneSeveralAndIfNewerThan()
+        [Theory]
+        [InlineData(SerializationFormat.FlatBuffers)]
+        [InlineData(SerializationFormat.Json)]
+        public async Task ConfigDocumentsOneSeveralAndIfNewerThan(SerializationFormat format)
         {
-            var client = await _platform.Registered();
+            var client = await _platform.Registered(format);
             var settings = await client.GetConfigDocument("game-settings");
             Assert.Equal("r3", settings.revision);
             Assert.Equal("normal", settings.data["difficulty"].contentString);

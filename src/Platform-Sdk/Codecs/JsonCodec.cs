@@ -4,6 +4,7 @@ using System.Net.Http.Headers;
 using System.Text;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Serialization;
+using Platform.Sdk.Models.Commerce;
 using Platform.Sdk.Util;
 
 namespace Platform.Sdk.Codecs
@@ -11,7 +12,11 @@ namespace Platform.Sdk.Codecs
     public class JsonCodec : ICodec
     {
         private static readonly MediaTypeHeaderValue MediaType = new MediaTypeHeaderValue("application/json");
-        private static readonly JsonSerializerSettings Settings = new JsonSerializerSettings { ContractResolver = new ModelContractResolver() };
+        // InAppPurchaseProperties is abstract: the models' converter picks its class by provider
+        private static readonly JsonSerializerSettings Settings = new JsonSerializerSettings
+        {
+            ContractResolver = new ModelContractResolver(), Converters = { new InAppPurchasePropertiesConverter() }
+        };
 
         public ReusableBuffer Serialize(object value)
         {
