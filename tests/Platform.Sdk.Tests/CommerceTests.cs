@@ -31,10 +31,9 @@ namespace Platform.Sdk.Tests
 
         private static async Task<T> Pushed<T>(Client client, Func<Task> call) where T : class
         {
-            var pushed = new TaskCompletionSource<T>(TaskCreationOptions.RunContinuationsAsynchronously);
-            client.AddHandler<T>(n => pushed.TrySetResult(n));
+            var pushed = PlatformFixture.Next<T>(client);
             await call();
-            return await pushed.Task.WaitAsync(TimeSpan.FromSeconds(10));
+            return await pushed;
         }
 
         [Theory]

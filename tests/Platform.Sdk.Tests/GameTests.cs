@@ -24,25 +24,10 @@ namespace Platform.Sdk.Tests
          _platform = platform;
       }
 
-      /// <summary>The next payload of type T the client receives (the handler is registered before anything is sent).</summary>
-      private static Task<T> Next<T>(Client client) where T : class
-      {
-         var next = new TaskCompletionSource<T>(TaskCreationOptions.RunContinuationsAsynchronously);
-         client.AddHandler<T>(message => next.TrySetResult(message));
-         return next.Task.WaitAsync(TimeSpan.FromSeconds(10));
-      }
-
       private async Task<Client> Connected()
       {
          var client = await _platform.Registered();
          await client.Connect();
-         return client;
-      }
-
-      private async Task<Client> SignedIn(string user)
-      {
-         var client = _platform.Builder().Create(Guid.NewGuid().ToString());
-         await client.Login("token-" + user, "PTOK");
          return client;
       }
 
@@ -54,8 +39,8 @@ namespace Platform.Sdk.Tests
          var alice = await Connected();
          var bob = await Connected();
          var outsider = await Connected();
-         var aliceJoin = Next<JoinGame>(alice);
-         var bobJoin = Next<JoinGame>(bob);
+         var aliceJoin = PlatformFixture.Next<JoinGame>(alice);
+         var bobJoin = PlatformFixture.Next<JoinGame>(bob);
          alice.Send(Commands.BeginMatchmaking, new BeginMatchmaking(1, Bytes("ranked")));
          bob.Send(Commands.BeginMatchmaking, new BeginMatchmaking(7, Bytes("ranked")));
 
@@ -75,8 +60,8 @@ namespace Platform.Sdk.Tests
          var gameId = (await alice.JoinGame(a.ticket)).gameId;
          Assert.Equal(gameId, (await bob.JoinGame(b.ticket)).gameId);
 
-         var toAlice = Next<PlayerMessage>(alice);
-         var toBob = Next<PlayerMessage>(bob);
+         var toAlice = PlatformFixture.Next<PlayerMessage>(alice);
+         var toBob = PlatformFixture.Next<PlayerMessage>(bob);
          alice.Send(Commands.GameMessage, GameMessage.FromJson(gameId, new { move = "e4" }));
          var message = await toBob;
          Assert.Equal((gameId, "e4"), (message.gameId, (string) message.AsJson<JObject>()["move"]));
@@ -85,11 +70,11 @@ namespace Platform.Sdk.Tests
          Assert.InRange(message.timers[1].durationMilliseconds, 500000, 600000);
          Assert.Equal("e4", (await toAlice).AsJson<JObject>()["move"]);
 
-         toAlice = Next<PlayerMessage>(alice);
+         toAlice = PlatformFixture.Next<PlayerMessage>(alice);
          bob.Send(Commands.GameMessage, GameMessage.FromJson(gameId, new { move = "e5" }));
          Assert.Equal("turn:" + alice.AccountId, (await toAlice).timers[0].tag);
 
-         var refused = Next<ErrorMessage>(outsider);
+         var refused = PlatformFixture.Next<ErrorMessage>(outsider);
          outsider.Send(Commands.GameMessage, GameMessage.FromJson(gameId, new { move = "resign" }));
          Assert.Equal(ErrorCodes.GameServerNotAllowed, (await refused).errorCode);
 
@@ -109,12 +94,12 @@ namespace Platform.Sdk.Tests
          await LiveSessionTests.Until(() => denied.Count == 1, "denied");
          Assert.Equal((2L, ErrorCodes.MatchmakerEngineDeniedEntry), (denied.Single().txid, denied.Single().errorCode));
 
-         var cancelled = Next<MatchmakingCancelled>(client);
+         var cancelled = PlatformFixture.Next<MatchmakingCancelled>(client);
          client.Send(Commands.CancelMatchmaking, new CancelMatchmaking(3));
          Assert.Equal(3, (await cancelled).txid);
 
          // out of the queue: beginning again is not denied
-         cancelled = Next<MatchmakingCancelled>(client);
+         cancelled = PlatformFixture.Next<MatchmakingCancelled>(client);
          client.Send(Commands.BeginMatchmaking, new BeginMatchmaking(4, null));
          client.Send(Commands.CancelMatchmaking, new CancelMatchmaking(5));
          Assert.Equal(5, (await cancelled).txid);
@@ -126,16 +111,16 @@ namespace Platform.Sdk.Tests
       public async Task DirectMatchWithAFriendIsAcceptedCancelledOrDeniedForABadSignature()
       {
          // seed users of this test only: friends once, for the signed account id
-         var sybil = await SignedIn("sybil");
-         var trent = await SignedIn("trent");
+         var sybil = await _platform.LoggedIn("sybil");
+         var trent = await _platform.LoggedIn("trent");
          await sybil.SendFriendRequest("token-sybil", trent.AccountId);
          await trent.AcceptFriendRequest("token-trent", sybil.AccountId);
          var signedTrent = (await sybil.GetAllFriends("token-sybil", new string[0])).friendInfos.Single().signedAccountId;
          await trent.Connect();
          await sybil.Connect();
 
-         var invited = Next<DirectMatchInvitation>(trent);
-         var matchContext = Next<SignedMatchContext>(sybil);
+         var invited = PlatformFixture.Next<DirectMatchInvitation>(trent);
+         var matchContext = PlatformFixture.Next<SignedMatchContext>(sybil);
          sybil.Send(Commands.ProposeDirectMatch, new ProposeDirectMatch(11, signedTrent, Bytes("casual")));
          var (invitation, context) = (await invited, await matchContext);
          Assert.Equal((sybil.AccountId, context.mmToken, "casual"), (invitation.sourceAccountId, invitation.mmToken, Encoding.UTF8.GetString(invitation.sharedContext)));
@@ -143,24 +128,24 @@ namespace Platform.Sdk.Tests
          var request = (await trent.GetLatestInboxMessages()).inboxMessages[0];
          Assert.Equal((InboxMessageType.MATCH_REQUEST, sybil.AccountId, invitation.mmToken), (request.type, request.senderId, request.data["mmToken"]));
 
-         var sybilJoin = Next<JoinGame>(sybil);
-         var trentJoin = Next<JoinGame>(trent);
+         var sybilJoin = PlatformFixture.Next<JoinGame>(sybil);
+         var trentJoin = PlatformFixture.Next<JoinGame>(trent);
          trent.Send(Commands.AcceptDirectMatch, new AcceptDirectMatch(21, invitation, null));
          var (s, t) = (await sybilJoin, await trentJoin);
          Assert.Equal((11L, 21L, invitation.mmToken, invitation.mmToken), (s.txid, t.txid, s.mmToken, t.mmToken));
          var gameId = (await sybil.JoinGame(s.ticket, context)).gameId;
          Assert.Equal(gameId, (await trent.JoinGame(t.ticket)).gameId);
 
-         matchContext = Next<SignedMatchContext>(sybil);
+         matchContext = PlatformFixture.Next<SignedMatchContext>(sybil);
          sybil.Send(Commands.ProposeDirectMatch, new ProposeDirectMatch(12, signedTrent, null));
          context = await matchContext;
-         var token = Next<CancellationToken>(trent);
-         var cancelled = Next<MatchmakingCancelled>(sybil);
+         var token = PlatformFixture.Next<CancellationToken>(trent);
+         var cancelled = PlatformFixture.Next<MatchmakingCancelled>(sybil);
          sybil.Send(Commands.CancelDirectMatch, new CancelDirectMatch(signedTrent, context));
          Assert.Equal(context.mmToken, (await token).mmToken);
          Assert.Equal(12, (await cancelled).txid);
 
-         var denied = Next<MatchmakingDenied>(sybil);
+         var denied = PlatformFixture.Next<MatchmakingDenied>(sybil);
          var forged = new SignedAccountId(trent.AccountId, signedTrent.issuedAt, new byte[32]);
          sybil.Send(Commands.ProposeDirectMatch, new ProposeDirectMatch(13, forged, null));
          Assert.Equal((13L, ErrorCodes.MatchmakerInvalidDirectMatchRequest), ((await denied).txid, (await denied).errorCode));
@@ -171,7 +156,7 @@ namespace Platform.Sdk.Tests
       public async Task QueryAnswersAndPushesItsQueryMessage()
       {
          var client = await Connected();
-         var pushed = Next<QueryMessage>(client);
+         var pushed = PlatformFixture.Next<QueryMessage>(client);
          var response = await client.Query("q-42", Bytes("board:3"));
          var result = response.resultAsJson<JObject>();
          Assert.Equal(("q-42", client.AccountId, "board:3", 7), ((string) result["queryId"], (string) result["accountId"], (string) result["context"], (int) result["contextBytes"]));
@@ -201,7 +186,7 @@ namespace Platform.Sdk.Tests
       [Fact]
       public async Task ProfileAndInfoQueriesAnswerFromTheAccounts()
       {
-         var client = await SignedIn("alice");
+         var client = await _platform.LoggedIn("alice");
          var target = await _platform.Registered();
 
          var additional = new Dictionary<string, List<string>> { { client.AccountId, new List<string> { "email" } } };

@@ -67,12 +67,11 @@ namespace Platform.Sdk.Tests
         public async Task PingComesBackWithItsMessage(SerializationFormat format)
         {
             var client = await _platform.Registered(format);
-            var pong = new TaskCompletionSource<PingPayload>(TaskCreationOptions.RunContinuationsAsynchronously);
-            client.AddHandler<PingPayload>(ping => pong.TrySetResult(ping));
+            var pong = PlatformFixture.Next<PingPayload>(client);
             await client.Connect();
             client.Send(Commands.Ping, new PingPayload("hello " + format));
 
-            Assert.Equal("hello " + format, (await pong.Task.WaitAsync(TimeSpan.FromSeconds(10))).message);
+            Assert.Equal("hello " + format, (await pong).message);
             await client.Disconnect();
         }
 
@@ -80,8 +79,7 @@ namespace Platform.Sdk.Tests
         public async Task PushedGlobalMessageReachesTheHandler()
         {
             var client = await _platform.Registered();
-            var received = new TaskCompletionSource<GlobalMessage>(TaskCreationOptions.RunContinuationsAsynchronously);
-            client.AddHandler<GlobalMessage>(message => received.TrySetResult(message));
+            var received = PlatformFixture.Next<GlobalMessage>(client);
             await client.Connect();
             var text = "{\"messageType\":\"maintenance\",\"payload\":\"at noon\"}";
             using (var http = new HttpClient())
@@ -89,7 +87,7 @@ namespace Platform.Sdk.Tests
                 (await http.PostAsync(_platform.Url + "/stub/global", new StringContent(text))).EnsureSuccessStatusCode();
             }
 
-            var message = await received.Task.WaitAsync(TimeSpan.FromSeconds(10));
+            var message = await received;
             Assert.Equal(("maintenance", "at noon"), (message.messageType, message.payload));
             await client.Disconnect();
         }

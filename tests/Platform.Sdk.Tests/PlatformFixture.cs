@@ -95,6 +95,22 @@ namespace Platform.Sdk.Tests
             return client;
         }
 
+        /// <summary>A client signed in as a seed user (its token is "token-" + user).</summary>
+        public async Task<Client> LoggedIn(string user, SerializationFormat format = SerializationFormat.FlatBuffers)
+        {
+            var client = Builder(format).Create(Guid.NewGuid().ToString());
+            await client.Login("token-" + user, "PTOK");
+            return client;
+        }
+
+        /// <summary>The next payload of type T the client receives (register it before anything is sent).</summary>
+        public static Task<T> Next<T>(Client client) where T : class
+        {
+            var next = new TaskCompletionSource<T>(TaskCreationOptions.RunContinuationsAsynchronously);
+            client.AddHandler<T>(message => next.TrySetResult(message));
+            return next.Task.WaitAsync(TimeSpan.FromSeconds(10));
+        }
+
         public async Task<JObject> Stub(string path, HttpMethod method = null)
         {
             var response = await _http.SendAsync(new HttpRequestMessage(method ?? HttpMethod.Get, Url + path));

@@ -24,20 +24,13 @@ namespace Platform.Sdk.Tests
             _platform = platform;
         }
 
-        private async Task<Client> SignedIn(string user, SerializationFormat format = SerializationFormat.FlatBuffers)
-        {
-            var client = _platform.Builder(format).Create(Guid.NewGuid().ToString());
-            await client.Login("token-" + user, "PTOK");
-            return client;
-        }
-
         private static IEnumerable<string> Profile(List<FriendProfileData> data) => data.Select(p => $"{p.key}:{p.data}:{p.version}");
 
         [Fact]
         public async Task FriendRequestIsSeenBothWaysAcceptedListedAndRemoved()
         {
-            var dave = await SignedIn("dave");
-            var erin = await SignedIn("erin");
+            var dave = await _platform.LoggedIn("dave");
+            var erin = await _platform.LoggedIn("erin");
             ErrorResponse error = null;
             Assert.Null(await dave.SendFriendRequest("token-erin", erin.AccountId, e => error = e));
             Assert.Equal(ErrorCodes.FriendInvalidExternalAuthentication, error.FirstError.code);
@@ -74,8 +67,8 @@ namespace Platform.Sdk.Tests
         [Fact]
         public async Task RejectedRequestIsGone()
         {
-            var frank = await SignedIn("frank");
-            var grace = await SignedIn("grace");
+            var frank = await _platform.LoggedIn("frank");
+            var grace = await _platform.LoggedIn("grace");
             await frank.SendFriendRequest("token-frank", grace.AccountId);
 
             Assert.NotNull(await grace.RejectFriendRequest("token-grace", frank.AccountId));
@@ -90,8 +83,8 @@ namespace Platform.Sdk.Tests
         [Fact]
         public async Task BlockHidesAndRefusesRequestsUntilUnblocked()
         {
-            var heidi = await SignedIn("heidi");
-            var ivan = await SignedIn("ivan");
+            var heidi = await _platform.LoggedIn("heidi");
+            var ivan = await _platform.LoggedIn("ivan");
             await ivan.SendFriendRequest("token-ivan", heidi.AccountId);
 
             await heidi.BlockUser("token-heidi", ivan.AccountId, "Ivan");
@@ -115,8 +108,8 @@ namespace Platform.Sdk.Tests
         [InlineData(SerializationFormat.Json, "ursula", "yves")]
         public async Task FriendIsOnlineWhileConnected(SerializationFormat format, string user, string friendUser)
         {
-            var client = await SignedIn(user, format);
-            var friend = await SignedIn(friendUser, format);
+            var client = await _platform.LoggedIn(user, format);
+            var friend = await _platform.LoggedIn(friendUser, format);
             await client.SendFriendRequest("token-" + user, friend.AccountId);
             await friend.AcceptFriendRequest("token-" + friendUser, client.AccountId);
 
@@ -133,14 +126,13 @@ namespace Platform.Sdk.Tests
         [InlineData(SerializationFormat.Json, "victor", "walter")]
         public async Task FriendRequestNotifiesAndMessageIsMarkedReceivedAndSeen(SerializationFormat format, string senderUser, string recipientUser)
         {
-            var sender = await SignedIn(senderUser, format);
-            var recipient = await SignedIn(recipientUser, format);
-            var notified = new TaskCompletionSource<UpdatedInboxNotification>(TaskCreationOptions.RunContinuationsAsynchronously);
-            recipient.AddHandler<UpdatedInboxNotification>(n => notified.TrySetResult(n));
+            var sender = await _platform.LoggedIn(senderUser, format);
+            var recipient = await _platform.LoggedIn(recipientUser, format);
+            var notified = PlatformFixture.Next<UpdatedInboxNotification>(recipient);
             await recipient.Connect();
 
             var sent = await sender.SendFriendRequest("token-" + senderUser, recipient.AccountId);
-            var id = (await notified.Task.WaitAsync(TimeSpan.FromSeconds(10))).messageId;
+            var id = (await notified).messageId;
             await recipient.Disconnect();
             var message = (await recipient.GetInboxMessage(id)).inboxMessageInfo;
             Assert.Equal((InboxMessageType.FRIEND_REQUEST, sender.AccountId, recipient.AccountId, sent.message, char.ToUpper(senderUser[0]) + senderUser.Substring(1)),
@@ -162,8 +154,8 @@ namespace Platform.Sdk.Tests
         [Fact]
         public async Task LatestMessagesComeNewestFirstInPages()
         {
-            var peggy = await SignedIn("peggy");
-            var rupert = await SignedIn("rupert");
+            var peggy = await _platform.LoggedIn("peggy");
+            var rupert = await _platform.LoggedIn("rupert");
             var requests = new List<string>();
             for (var i = 0; i < 3; i++)
             {
