@@ -489,42 +489,22 @@ namespace Platform.Sdk.Flatbuffers
 			builder.Finish(orc.Value);
 		}
 		
+		static StringOffset[] CreateCheckedStrings(FlatBufferBuilder builder, List<string> strings, string what)
+		{
+			if (strings.Contains(null))
+			{
+				throw new ArgumentException(what + " cannot be null");
+			}
+			
+			return builder.CreateStrings(strings);
+		}
+		
 		internal static void Encode(this ClaimQueryRequest request, FlatBufferBuilder builder)
 		{
-			var keysOffset = default(VectorOffset);
-			if (request.keys != null)
-			{
-				var keyOffsets = new StringOffset[request.keys.Count];
-				for (var i = 0; i < request.keys.Count; i++)
-				{
-					var str = request.keys[i];
-					if (str == null)
-					{
-						throw new ArgumentException("Profile key cannot be null");
-					}
-					
-					keyOffsets[i] = builder.CreateString(str);
-				}
-				keysOffset = com.daldedor.studio.contracts.client_query.ClaimQueryRequest.CreateKeysVector(builder, keyOffsets);
-			}
-			
-			var configDocIdsOffset = default(VectorOffset);
-			if (request.configDocIds != null)
-			{
-				var configDocIdOffsets = new StringOffset[request.configDocIds.Count];
-				for (var i = 0; i < request.configDocIds.Count; i++)
-				{
-					var str = request.configDocIds[i];
-					if (str == null)
-					{
-						throw new ArgumentException("Config document id cannot be null");
-					}
-					
-					configDocIdOffsets[i] = builder.CreateString(str);
-				}
-				configDocIdsOffset = com.daldedor.studio.contracts.client_query.ClaimQueryRequest.CreateConfigDocIdsVector(builder, configDocIdOffsets);
-			}
-			
+			var keysOffset = request.keys == null ? default(VectorOffset)
+				: com.daldedor.studio.contracts.client_query.ClaimQueryRequest.CreateKeysVector(builder, CreateCheckedStrings(builder, request.keys, "Profile key"));
+			var configDocIdsOffset = request.configDocIds == null ? default(VectorOffset)
+				: com.daldedor.studio.contracts.client_query.ClaimQueryRequest.CreateConfigDocIdsVector(builder, CreateCheckedStrings(builder, request.configDocIds, "Config document id"));
 			var contextOffset = builder.CreateByteArrayOrNull(request.context);
 			
 			com.daldedor.studio.contracts.client_query.ClaimQueryRequest.StartClaimQueryRequest(builder);
@@ -549,22 +529,8 @@ namespace Platform.Sdk.Flatbuffers
 				foreach (var entry in request.additionalKeys)
 				{
 					var keyOffset = builder.CreateString(entry.Key);
-					var valueOffset = default(VectorOffset);
-					if (entry.Value != null)
-					{
-						var valueOffsets = new StringOffset[entry.Value.Count];
-						for (var i = 0; i < entry.Value.Count; i++)
-						{
-							var str = entry.Value[i];
-							if (str == null)
-							{
-								throw new ArgumentException("Profile key cannot be null");
-							}
-							
-							valueOffsets[i] = builder.CreateString(str);
-						}
-						valueOffset = com.daldedor.studio.contracts.client_query.AdditionalKeysEntry.CreateValueVector(builder, valueOffsets);
-					}
+					var valueOffset = entry.Value == null ? default(VectorOffset)
+						: com.daldedor.studio.contracts.client_query.AdditionalKeysEntry.CreateValueVector(builder, CreateCheckedStrings(builder, entry.Value, "Profile key"));
 					entryOffsets[index++] = com.daldedor.studio.contracts.client_query.AdditionalKeysEntry.CreateAdditionalKeysEntry(builder, keyOffset, valueOffset);
 				}
 				additionalKeysOffset = com.daldedor.studio.contracts.client_query.ProfileQueryRequest.CreateAdditionalKeysVector(builder, entryOffsets);
