@@ -301,6 +301,20 @@ public static class Commerce
         return invoice;
     }
 
+    /// <summary>Grants the grant once and records it as a PAID invoice (store purchases, the legacy data migration).</summary>
+    public static string GivePaid(Platform platform, string accountId, Grant grant, string iapProperties)
+    {
+        var currency = new Dictionary<string, long>();
+        var items = new Dictionary<string, int>();
+        Give(accountId, grant, 1, currency, items);
+        var engine = new JObject
+        {
+            ["allowed"] = true, ["currencyToUpdate"] = JObject.FromObject(currency), ["inventoryToUpdate"] = JObject.FromObject(items),
+            ["walletVersion"] = WalletVersion(accountId)
+        };
+        return Record(platform, accountId, PurchaseStatus.PAID, null, new JArray(), engine, iapProperties).InvoiceId;
+    }
+
     /// <summary>
     /// Fulfils a store purchase once if the store has it paid and the seed knows its product; the outcome goes out as an
     /// InAppPurchaseValidationNotification. It is also the HTTP answer, of which the SDK's FulfillInAppPurchaseResponse reads nothing.
@@ -322,15 +336,7 @@ public static class Commerce
         {
             (status, message) = (InAppValidationStatus.VALID, null);
             Fulfilled.Add((provider, token));
-            var currency = new Dictionary<string, long>();
-            var items = new Dictionary<string, int>();
-            Give(call.Account.Id, grant, 1, currency, items);
-            var engine = new JObject
-            {
-                ["allowed"] = true, ["currencyToUpdate"] = JObject.FromObject(currency), ["inventoryToUpdate"] = JObject.FromObject(items),
-                ["walletVersion"] = WalletVersion(call.Account.Id)
-            };
-            invoiceId = Record(platform, call.Account.Id, PurchaseStatus.PAID, null, new JArray(), engine, iapProperties).InvoiceId;
+            invoiceId = GivePaid(platform, call.Account.Id, grant, iapProperties);
         }
         var notification = new InAppPurchaseValidationNotificationT
         {

@@ -190,10 +190,11 @@ public static class UserData
             };
             if (request.DryRun || (migrated.Count == 0 && legacy.Currency.Count == 0)) return response;
 
-            foreach (var item in migrated) GrantItem(call.Account.Id, item.Hi.Value, item.Lo.Value, item.Quantity);
-            var wallet = WalletOf(call.Account.Id);
-            foreach (var (name, quantity) in legacy.Currency) wallet[name] = wallet.GetValueOrDefault(name) + quantity;
-            response.MigrationInvoiceIds.Add("inv-" + Guid.NewGuid());
+            var grant = new Commerce.Grant
+            {
+                Currency = legacy.Currency, Items = migrated.Select(i => new CountedItemT { Hi = i.Hi.Value, Lo = i.Lo.Value, Count = i.Quantity }).ToList()
+            };
+            response.MigrationInvoiceIds.Add(Commerce.GivePaid(platform, call.Account.Id, grant, null));
             Migrations[externalId] = response.MigrationInvoiceIds;
             return response;
         });

@@ -61,6 +61,14 @@ namespace Platform.Sdk.Tests
             await client.Disconnect();
         }
 
+        [Fact]
+        public async Task ConnectThatFailsAtOnceThrowsTheOpensOwnError()
+        {
+            var client = await _platform.Registered();
+            client.SelectWebsocketServicePort("not-a-port");
+            await Assert.ThrowsAsync<FormatException>(() => client.Connect());
+        }
+
         [Theory]
         [InlineData(SerializationFormat.FlatBuffers)]
         [InlineData(SerializationFormat.Json)]

@@ -142,6 +142,7 @@ namespace Platform.Sdk.Tests
             var real = await client.MigrateTCGOData();
             Assert.Equal(2, real.itemsMigrated.Count);
             var invoice = Assert.Single(real.migrationInvoiceIds);
+            Assert.Equal("PAID", (await client.GetInvoice(invoice)).finalStatus);
             var status = await client.GetTCGOMigrationStatus();
             Assert.Equal(TCGOMigrationStatus.MIGRATED, status.status);
             Assert.Equal(invoice, status.migrationInvoiceIds.Single());

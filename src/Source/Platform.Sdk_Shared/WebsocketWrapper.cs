@@ -534,9 +534,10 @@ namespace Platform.Sdk
                 if(_running) return Task.FromResult(true);
 
                 _lastActivityTime = Utils.CurrentTimeMS();
-                _connectTask = new TaskCompletionSource<bool>();
+                var connectTask = new TaskCompletionSource<bool>();
+                _connectTask = connectTask;
                 _monitorThread.Start();
-                return _connectTask.Task;
+                return connectTask.Task;
             }
 
             public void Stop()
