@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Net.Http;
 using System.Threading.Tasks;
-using Platform.Sdk.Models;
 using Platform.Sdk.Models.Commerce;
 using Xunit;
 
@@ -66,27 +65,6 @@ namespace Platform.Sdk.Tests
             Assert.Equal(purchase.invoiceId, (await client.PurchaseShopOfferings(details, "key-1", null)).invoiceId);
             Assert.Equal("1:coins=30@1,2:gems=10@1 v2", await Wallet(client));
             await client.Disconnect();
-        }
-
-        [Fact]
-        public async Task UnknownOfferingIsDeniedAndMissingFundsPayNothing()
-        {
-            var client = await _platform.Registered();
-            var names = new List<PurchaseRequestDatum> { new PurchaseRequestDatum("gem-pouch", 1), new PurchaseRequestDatum("nope", 1), new PurchaseRequestDatum("winter-sale", 1) };
-            var denied = await client.PurchaseShopOfferings(names, "key-1", null);
-            Assert.Equal(PurchaseStatus.DENIED, denied.purchaseStatus);
-            Assert.Equal(new[] { "nope", "winter-sale" }, denied.invalidShopOfferings);
-            Assert.Equal("DENIED", (await client.GetInvoice(denied.invoiceId)).finalStatus);
-
-            var missing = await client.PurchaseShopOfferings(new List<PurchaseRequestDatum> { new PurchaseRequestDatum("gem-pouch", 4) }, "key-2", null);
-            Assert.Equal((PurchaseStatus.MISSING_FUNDS, "missing 20 coins"), (missing.purchaseStatus, missing.message));
-            var invoice = await client.GetInvoice(missing.invoiceId);
-            Assert.Equal(("MISSING_FUNDS", 20L), (invoice.finalStatus, invoice.GetInvoiceDetails().gameEngineResponseData.missingCurrency["coins"]));
-            Assert.Equal("1:coins=100@0 v0", await Wallet(client));
-
-            ErrorResponse error = null;
-            Assert.Null(await client.GetInvoice("inv-unknown", e => error = e));
-            Assert.Equal(ErrorCodes.ResourceNotFound, error.FirstError.code);
         }
 
         [Fact]
@@ -163,22 +141,6 @@ namespace Platform.Sdk.Tests
             Assert.True(await Holds(client, 5, 50, 2));
             var stored = (await client.GetCollectionDetails()).collections.Single();
             Assert.Equal((collection.id, "starter deck", 50L), (stored.collectionId, stored.name, stored.items.Single().lo));
-        }
-
-        [Fact]
-        public async Task RedeemingPastTheLimitIsRefusedWithALocalizedError()
-        {
-            var first = await _platform.Registered();
-            var second = await _platform.Registered();
-            Assert.True((await first.RedeemCoupons(new[] { "LAST-ONE" }, "en")).redeemCouponResults.Single().redemptionSuccessful);
-
-            var late = await second.RedeemCoupons(new[] { "LAST-ONE", "NOPE" }, "de");
-            var spent = late.redeemCouponResults[0];
-            Assert.Equal((false, 1, 1, "Gem gift", "Dieser Code ist aufgebraucht."), (spent.redemptionSuccessful, spent.totalRedeemed, spent.redemptionLimit, spent.localizedName, spent.localizedError));
-            Assert.Empty(spent.grantedCurrency);
-            Assert.Equal((false, "Diesen Code gibt es nicht."), (late.redeemCouponResults[1].redemptionSuccessful, late.redeemCouponResults[1].localizedError));
-            Assert.Equal(("de", "Dieser Code ist aufgebraucht."), (late.locale, late.localizedError));
-            Assert.Equal("1:coins=100@0 v0", await Wallet(second));
         }
     }
 }

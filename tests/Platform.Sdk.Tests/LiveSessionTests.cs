@@ -124,7 +124,6 @@ namespace Platform.Sdk.Tests
             client.SimulateDisconnect();
             await Until(() => !client.IsConnected, "second disconnect");
             await Until(() => client.IsConnected, "second reconnect");
-            client.DumpState();
             await Task.Delay(500);
             Assert.Equal(new[] { "before", "while down" }, pongs);
             var ports = (await Seen(client))["WebsocketPorts"].Values<int>().ToArray();
@@ -133,7 +132,7 @@ namespace Platform.Sdk.Tests
             await client.Disconnect();
             Assert.False(client.IsConnected);
             Assert.Equal(NetworkStatus.Closed, statuses.Last());
-            Assert.Contains(NetworkStatus.Reconnecting, statuses);
+            Assert.Contains(NetworkStatus.Reconnecting, statuses.SkipWhile(s => s != NetworkStatus.Connected));
         }
     }
 }
