@@ -42,8 +42,7 @@ namespace Platform.Sdk
                failure(error);
                return;
             }
-            // HttpLayer hands an exception thrown here back as the cause of an UnknownClientSideError: throw the original
-            throw error.networkException as PlatformException ?? new PlatformException(error, response.StatusCode);
+            throw new PlatformException(error, response.StatusCode);
          }
       }
 

@@ -101,7 +101,7 @@ namespace Platform.Sdk
                         }
                     }
                 }
-            } catch (Exception e) {
+            } catch (Exception e) when (!(e is PlatformException)) {
                _logger.Error($"Uncaught exception in API request: '{e}'");
                _handleError.HandleOrThrow(failure, new HttpResponseMessage(HttpStatusCode.BadRequest), 
                   new ErrorResponse(ErrorCodes.UnknownClientSideError, e.Message, e));

@@ -304,7 +304,7 @@ namespace Platform.Sdk
 			string stateStr = "WebsocketClient state: [[" +
 				$"_uri: {_uri}, " +
 				$"_clientClosed: {_clientClosed}, " +
-				$"_receiveThread: [IsAlive({_receiveThread.IsAlive}), ThreadState{_receiveThread.ThreadState}], " +
+				$"_receiveThread: [IsAlive({_receiveThread?.IsAlive}), ThreadState{_receiveThread?.ThreadState}], " +
 				"_customHeaders: [" + headersStr + "] ]]";
 			LogWithTime(stateStr);
 		}

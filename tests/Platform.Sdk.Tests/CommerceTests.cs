@@ -60,6 +60,9 @@ namespace Platform.Sdk.Tests
             Assert.Equal(new[] { "(id:gem-pouch,quantity:1)", "(id:booster,quantity:2)" }, invoiceDetails.purchaseRequestData.Select(d => d.ToString()));
             var engine = invoiceDetails.gameEngineResponseData;
             Assert.Equal((true, -70L, 10L, 10, 2), (engine.allowed, engine.currencyToUpdate["coins"], engine.currencyToUpdate["gems"], engine.inventoryToUpdate["3:30"], engine.walletVersion));
+            // an invoice without details and an allowed answer without a denial print too
+            Assert.Contains("invoiceDetails:,", new InvoiceInfo().ToString());
+            Assert.Contains("allowed:True,denial:,", new PurchaseQueryResponse(true, null, null, null, null, null, null, null, null, null).ToString());
 
             // the same idempotency key gets the first answer and pays nothing
             Assert.Equal(purchase.invoiceId, (await client.PurchaseShopOfferings(details, "key-1", null)).invoiceId);

@@ -126,7 +126,9 @@ namespace Platform.Sdk.Util
         
         public static long RandomInt64()
         {
-            return BitConverter.DoubleToInt64Bits(_rand.NextDouble());
+            var bytes = new byte[8];
+            _rand.NextBytes(bytes);
+            return BitConverter.ToInt64(bytes, 0);
         }
         
         

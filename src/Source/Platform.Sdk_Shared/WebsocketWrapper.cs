@@ -133,8 +133,8 @@ namespace Platform.Sdk
 
         public Task OpenAsync()
         {
-            SetNetworkChangeStatus(NetworkStatus.Reconnecting);
             if (_websocket != null) return Task.FromResult(true);
+            SetNetworkChangeStatus(NetworkStatus.Reconnecting);
 
             if (_monitor != null) _monitor.Stop();
             _monitor = new WebsocketMonitor(this, _enableHeartbeats);
@@ -223,6 +223,7 @@ namespace Platform.Sdk
             _websocket.OnError -= OnWebsocketError;
             _websocket.OnClose -= OnWebsocketClosed;
             _websocket.OnMessage -= OnWebsocketMessage;
+            _websocket.OnData -= OnWebsocketData;
             var task = _websocket.CloseAsync();
             var ws = _websocket;
             _websocket = null;
@@ -380,7 +381,8 @@ namespace Platform.Sdk
             }
 
             var receiptMessageId = (int) frame.ReceiptId;
-            _outgoingMessageQueue.TryPeek(out var next);
+            OutboundMessage next;
+            lock (_messageLock) _outgoingMessageQueue.TryPeek(out next);
             if (next == null || receiptMessageId < next.SequenceNumber) return;
 
             if (receiptMessageId == next.SequenceNumber)
@@ -425,7 +427,7 @@ namespace Platform.Sdk
                     _logger.Error("Could not decode Heartbeat: " + e.Message);
                 }
 
-                OnReceiveHeartbeat(heartbeatPayload);
+                if (heartbeatPayload != null) OnReceiveHeartbeat(heartbeatPayload);
             }
             else _dispatcher(ref frame, buffer);
         }

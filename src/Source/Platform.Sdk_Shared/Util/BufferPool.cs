@@ -130,7 +130,7 @@ namespace Platform.Sdk.Util
             buffer.Reset();
             lock (_buffers)
             {
-                if (_buffers.Count < _maxBuffers)
+                if (_buffers.Count < _maxBuffers && !_buffers.Contains(buffer))
                 {
                     _buffers.Push(buffer);
                 }

@@ -9,17 +9,17 @@ namespace Platform.Sdk.Util
         {
             var buf = buffer.Array;
             var bufStart = buffer.Position;
-            if (bufStart >= buf.Length) return null;
+            if (bufStart >= buffer.Length) return null;
             
             
             var readEndPos = bufStart;
-            var nextLinePosition = buf.Length;
-            while (readEndPos < buf.Length)
+            var nextLinePosition = buffer.Length;
+            while (readEndPos < buffer.Length)
             {
                 var c = (char)buf[readEndPos];
                 if (c == '\r')
                 {
-                    if (readEndPos + 1 < buf.Length && buf[readEndPos + 1] == '\n') // check for \r\n with array bounds
+                    if (readEndPos + 1 < buffer.Length && buf[readEndPos + 1] == '\n') // check for \r\n within the written length
                     {
                         nextLinePosition = readEndPos + 2;
                     }
@@ -46,10 +46,10 @@ namespace Platform.Sdk.Util
         {
             var buf = buffer.Array;
             var bufStart = buffer.Position;
-            if (bufStart >= buf.Length) return null;
+            if (bufStart >= buffer.Length) return null;
             
-            buffer.Position = buf.Length;
-            return Encoding.UTF8.GetString(buf, bufStart, buf.Length - bufStart);
+            buffer.Position = buffer.Length;
+            return Encoding.UTF8.GetString(buf, bufStart, buffer.Length - bufStart);
         }
     }
 }

@@ -39,7 +39,7 @@ namespace Platform.Sdk.Models.Commerce
 
     public ItemGrantInvoiceDetails GetInvoiceDetails()
     {
-      return JsonConvert.DeserializeObject<ItemGrantInvoiceDetails>(invoiceDetails);
+      return invoiceDetails != null ? JsonConvert.DeserializeObject<ItemGrantInvoiceDetails>(invoiceDetails) : null;
     }
 
     public override string ToString()

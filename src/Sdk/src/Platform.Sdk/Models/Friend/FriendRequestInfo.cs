@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using Platform.Sdk.Util;
 
 namespace Platform.Sdk.Models.Friend
 {
@@ -13,7 +14,7 @@ namespace Platform.Sdk.Models.Friend
 
     public override string ToString()
     {
-      return $"FriendRequestInfo<friendRequestId: {friendRequestId}, friendAccountId: {friendAccountId}, friendScreenName: {friendScreenName}, friendProfileData: [{string.Join(", ", friendProfileData)}], online: {online}, signedAccountId: {signedAccountId}>";
+      return $"FriendRequestInfo<friendRequestId: {friendRequestId}, friendAccountId: {friendAccountId}, friendScreenName: {friendScreenName}, friendProfileData: [{friendProfileData.DumpList()}], online: {online}, signedAccountId: {signedAccountId}>";
     }
   }
 }

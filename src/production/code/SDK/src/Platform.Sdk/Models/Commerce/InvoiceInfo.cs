@@ -36,7 +36,7 @@ namespace Platform.Sdk.Models.Commerce
     }
     public InvoiceDetails GetInvoiceDetails()
     {
-      return JsonConvert.DeserializeObject<InvoiceDetails>(invoiceDetails);
+      return invoiceDetails != null ? JsonConvert.DeserializeObject<InvoiceDetails>(invoiceDetails) : null;
     }
     public override string ToString()
     {

@@ -33,7 +33,7 @@ namespace Platform.Sdk.Models.Commerce
       this.missingCurrency = missingCurrency;
       this.missingInventoryItems = missingInventoryItems;
       this.missingProfileData = missingProfileData;
-      this.denial = JsonConvert.DeserializeObject<PurchaseDenial>(denial);
+      this.denial = denial != null ? JsonConvert.DeserializeObject<PurchaseDenial>(denial) : null;
       this.metadata = metadata;
       this.clientResponse = clientResponse;
     }
