@@ -6,8 +6,6 @@ using System;
 using System.IO;
 using System.Net;
 using System.Net.Http;
-using System.Net.Security;
-using System.Security.Cryptography.X509Certificates;
 using System.Threading.Tasks;
 
 namespace Platform.Sdk
@@ -216,12 +214,12 @@ namespace Platform.Sdk
 
             try
             {
-               handler.ServerCertificateCustomValidationCallback = (arg1, arg2, arg3, arg4) => { return true; };
+               handler.ServerCertificateCustomValidationCallback = (request, certificate, chain, sslPolicyErrors) => { return true; };
                client = new HttpClient(handler);
             }
             catch (NotImplementedException)
             {
-               ServicePointManager.ServerCertificateValidationCallback = new RemoteCertificateValidationCallback((arg1, arg2, arg3, arg4) => { return true; });
+               ServicePointManager.ServerCertificateValidationCallback = (sender, certificate, chain, sslPolicyErrors) => { return true; };
                // Sets max concurrent requests on ServicePointManager instead of using MaxConnectionsPerServer
                ServicePointManager.DefaultConnectionLimit = httpRestSettings.MaxConcurrentRequests;
             }

@@ -33,7 +33,7 @@ namespace Platform.Sdk
         private readonly HttpRouter _router;
         private readonly TokenHolder _token;
         private readonly ICodec _serializer;
-        private readonly WebsocketWrapper.MessageDispatcher _dispatcher;
+        private readonly MessageDispatcher _dispatcher;
         private readonly IClientLogger _logger;
         private readonly WebSocketSettings _settings;
 
@@ -256,9 +256,7 @@ namespace Platform.Sdk
 
         private void OnReceiveHeartbeat(HeartbeatPayload heartbeatPayload)
         {
-            var timestampInHeartbeat = heartbeatPayload.timeSent;
-
-            this._timestampInHeartbeat = timestampInHeartbeat;
+            this._timestampInHeartbeat = heartbeatPayload.timeSent;
             if (_serverTimeStopwatch == null)
             {
                 _serverTimeStopwatch = Stopwatch.StartNew();
@@ -332,13 +330,13 @@ namespace Platform.Sdk
 
         private void OnWebsocketMessage(ReusableBuffer messageBuffer)
         {
-            if (_monitor != null) _monitor.OnWebsocketData(new WebsocketWrapper.WebsocketMonitor.DataReceivedEventArgs());
+            if (_monitor != null) _monitor.OnWebsocketData(new WebsocketMonitor.DataReceivedEventArgs());
             HandleData(messageBuffer);
         }
 
         private void OnWebsocketData(ReusableBuffer dataBuffer)
         {
-            if (_monitor != null) _monitor.OnWebsocketData(new WebsocketWrapper.WebsocketMonitor.DataReceivedEventArgs());
+            if (_monitor != null) _monitor.OnWebsocketData(new WebsocketMonitor.DataReceivedEventArgs());
             HandleData(dataBuffer);
         }
 
@@ -475,12 +473,12 @@ namespace Platform.Sdk
 
         public void DumpState()
         {
-            var _messageLockIsLocked = !Monitor.TryEnter(_messageLock);
-            if (!_messageLockIsLocked) Monitor.Exit(_messageLock);
+            var messageLockIsLocked = !Monitor.TryEnter(_messageLock);
+            if (!messageLockIsLocked) Monitor.Exit(_messageLock);
             var message = "WebsocketWrapper: [["
                           + $"_dispatcher is null: {_dispatcher == null}, "
                           + $"_enableHeartbeats: {_enableHeartbeats}, _enableMessageReceipts: {_enableMessageReceipts}, "
-                          + $"_closed: {_closed}, _connected: {_connected}, _messageLock locked: {_messageLockIsLocked}, "
+                          + $"_closed: {_closed}, _connected: {_connected}, _messageLock locked: {messageLockIsLocked}, "
                           + $"_nextOutboundMessageSequenceNumber: {_nextOutboundMessageSequenceNumber}, _sessionReconnectNumber: {_sessionReconnectNumber}]]";
             _logger.Log("[" + DateTime.Now.ToString(DateTimeFormatInfo.CurrentInfo.SortableDateTimePattern) + "] " + message);
             _websocket?.DumpState();
@@ -490,8 +488,8 @@ namespace Platform.Sdk
         private static void WaitBeforeRetry(int maxMs)
         {
             // wait a random time before trying to reconnect to spread the load somewhat on a reconnection storm
-            var randomSeconds = Utils.RandomIn(SmallPrimes);
-            var ms = randomSeconds*Utils.RandomInRange(50, 88);
+            var randomMultiplier = Utils.RandomIn(SmallPrimes);
+            var ms = randomMultiplier*Utils.RandomInRange(50, 88);
             ms = Math.Min(ms, maxMs);
             if (ms > 0) Thread.Sleep(ms);
         }
@@ -587,8 +585,7 @@ namespace Platform.Sdk
                 while (_running)
                 {
                     EventArgs ev;
-                    var msgReceived = _inputQueue.TryTake(out ev, 5000);
-                    if (msgReceived)
+                    if (_inputQueue.TryTake(out ev, 5000))
                     {
                         // handle event coming from the websocket
                         opened = HandleNetworkEvent(ev);
