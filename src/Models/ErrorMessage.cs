@@ -17,25 +17,25 @@ namespace Platform.Sdk.Models
         
         public override string ToString()
         {
-            var missingThingString = $"ErrorMessage<{nameof(errorCode)}: {errorCode}";
-            var missingThingName = ErrorCodes.NameOf(errorCode);
-            if (missingThingName != null)
+            var text = $"ErrorMessage<{nameof(errorCode)}: {errorCode}";
+            var errorCodeName = ErrorCodes.NameOf(errorCode);
+            if (errorCodeName != null)
             {
-                missingThingString += $" ({missingThingName})";
+                text += $" ({errorCodeName})";
             }
 
             if (txid != 0)
             {
-                missingThingString += $", responding to txid {txid}";
+                text += $", responding to txid {txid}";
             }
 
             if (!String.IsNullOrEmpty(message))
             {
-                missingThingString += $", message: " + message;
+                text += $", message: " + message;
             }
 
-            missingThingString += ">";
-            return missingThingString;
+            text += ">";
+            return text;
         }
     }
 }

@@ -27,7 +27,7 @@ namespace Platform.Sdk.Models.Client {
 		}
 
 		public override string ToString() {
-			return string.Format("{0}, {1} bytes, {2}: {3}", key, data.Length, "version", version);
+			return string.Format("{0}, {1} bytes, version: {2}", key, data.Length, version);
 		}
 	}
 }
