@@ -107,9 +107,9 @@ namespace Platform.Sdk.Flatbuffers
 			com.daldedor.studio.contracts.client_websocket.PingPayload.StartPingPayload(builder);
 			com.daldedor.studio.contracts.client_websocket.PingPayload.AddMessage(builder, messageOffset);
 			com.daldedor.studio.contracts.client_websocket.PingPayload.AddTimeSent(builder, request.timeSent);
-			var orc = com.daldedor.studio.contracts.client_websocket.PingPayload.EndPingPayload(builder);
+			var offset = com.daldedor.studio.contracts.client_websocket.PingPayload.EndPingPayload(builder);
 			
-			builder.Finish(orc.Value);
+			builder.Finish(offset.Value);
 		}
  
 		
@@ -117,9 +117,9 @@ namespace Platform.Sdk.Flatbuffers
 		{
 			com.daldedor.studio.contracts.client_websocket.HeartbeatPayload.StartHeartbeatPayload(builder);
 			com.daldedor.studio.contracts.client_websocket.HeartbeatPayload.AddTimeSent(builder, request.timeSent);
-			var orc = com.daldedor.studio.contracts.client_websocket.HeartbeatPayload.EndHeartbeatPayload(builder);
+			var offset = com.daldedor.studio.contracts.client_websocket.HeartbeatPayload.EndHeartbeatPayload(builder);
 			
-			builder.Finish(orc.Value);
+			builder.Finish(offset.Value);
 		}
 		
 		static AuthType ParseAuthType(string authType) => authType switch
@@ -153,8 +153,8 @@ namespace Platform.Sdk.Flatbuffers
 			com.daldedor.studio.contracts.client_account.AuthRequest.StartAuthRequest(builder);
 			com.daldedor.studio.contracts.client_account.AuthRequest.AddAuthToken(builder, authTokenOffset);
 			com.daldedor.studio.contracts.client_account.AuthRequest.AddAuthType(builder, ParseAuthType(request.AuthType));
-			var orc = com.daldedor.studio.contracts.client_account.AuthRequest.EndAuthRequest(builder);
-			builder.Finish(orc.Value);
+			var offset = com.daldedor.studio.contracts.client_account.AuthRequest.EndAuthRequest(builder);
+			builder.Finish(offset.Value);
 		}
 		
 		internal static void Encode(this RegisterRequest request, FlatBufferBuilder builder)
@@ -173,8 +173,8 @@ namespace Platform.Sdk.Flatbuffers
 			com.daldedor.studio.contracts.client_account.RegisterRequest.AddDeviceModel(builder, deviceModelOffset);
 			com.daldedor.studio.contracts.client_account.RegisterRequest.AddDeviceID(builder, deviceIDOffset);
 			com.daldedor.studio.contracts.client_account.RegisterRequest.AddClientVersion(builder, clientVersionOffset);
-			var orc = com.daldedor.studio.contracts.client_account.RegisterRequest.EndRegisterRequest(builder);
-			builder.Finish(orc.Value);
+			var offset = com.daldedor.studio.contracts.client_account.RegisterRequest.EndRegisterRequest(builder);
+			builder.Finish(offset.Value);
 		}
 		
 		internal static void Encode(this LoginRequest request, FlatBufferBuilder builder)
@@ -194,20 +194,20 @@ namespace Platform.Sdk.Flatbuffers
 			com.daldedor.studio.contracts.client_account.LoginRequest.AddDeviceModel(builder, deviceModelOffset);
 			com.daldedor.studio.contracts.client_account.LoginRequest.AddDeviceID(builder, deviceIDOffset);
 			com.daldedor.studio.contracts.client_account.LoginRequest.AddClientVersion(builder, clientVersionOffset);
-			var orc = com.daldedor.studio.contracts.client_account.LoginRequest.EndLoginRequest(builder);
-			builder.Finish(orc.Value);
+			var offset = com.daldedor.studio.contracts.client_account.LoginRequest.EndLoginRequest(builder);
+			builder.Finish(offset.Value);
 		}
  
 		
-		internal static void Encode(this Platform.Sdk.Models.Account.SessionUpdatePayload payload, FlatBufferBuilder builder)
+		internal static void Encode(this SessionUpdatePayload payload, FlatBufferBuilder builder)
 		{
 			var tokenOffset = builder.CreateString(payload.Token);
 			
 			com.daldedor.studio.contracts.client_websocket.SessionUpdatePayload.StartSessionUpdatePayload(builder);
 			com.daldedor.studio.contracts.client_websocket.SessionUpdatePayload.AddToken(builder, tokenOffset);
-			var orc = com.daldedor.studio.contracts.client_websocket.SessionUpdatePayload.EndSessionUpdatePayload(builder);
+			var offset = com.daldedor.studio.contracts.client_websocket.SessionUpdatePayload.EndSessionUpdatePayload(builder);
 			
-			builder.Finish(orc.Value);
+			builder.Finish(offset.Value);
 		}
 		
 		internal static void Encode(this PurchaseShopOfferingsRequest request, FlatBufferBuilder builder)
@@ -231,24 +231,24 @@ namespace Platform.Sdk.Flatbuffers
 
 			var purchaseDetailsOffset = com.daldedor.studio.contracts.client_commerce.PurchaseShopOfferingsRequest.CreatePurchaseRequestDetailsVector(builder, purchaseDetailOffsets);
 
-			var gameContext = builder.CreateByteArrayOrNull(request.gameContext);
+			var gameContextOffset = builder.CreateByteArrayOrNull(request.gameContext);
 			com.daldedor.studio.contracts.client_commerce.PurchaseShopOfferingsRequest.StartPurchaseShopOfferingsRequest(builder);
 
 			com.daldedor.studio.contracts.client_commerce.PurchaseShopOfferingsRequest.AddPurchaseRequestDetails(builder, purchaseDetailsOffset);
 			com.daldedor.studio.contracts.client_commerce.PurchaseShopOfferingsRequest.AddIdempotencyKey(builder, idempotencyKeyOffset);
-			com.daldedor.studio.contracts.client_commerce.PurchaseShopOfferingsRequest.AddGameContext(builder, gameContext);
+			com.daldedor.studio.contracts.client_commerce.PurchaseShopOfferingsRequest.AddGameContext(builder, gameContextOffset);
 
-			var orc = com.daldedor.studio.contracts.client_commerce.PurchaseShopOfferingsRequest.EndPurchaseShopOfferingsRequest(builder);
-			builder.Finish(orc.Value);
+			var offset = com.daldedor.studio.contracts.client_commerce.PurchaseShopOfferingsRequest.EndPurchaseShopOfferingsRequest(builder);
+			builder.Finish(offset.Value);
 		}
 		
 		internal static void Encode(this FulfillAppleInAppPurchaseRequest request, FlatBufferBuilder builder)
 		{
 			var receiptDataOffset = builder.CreateString(request.receiptData);
-			var gameContext = builder.CreateByteArrayOrNull(request.gameContext);
-			var orc = com.daldedor.studio.contracts.client_commerce.FulfillAppleInAppPurchaseRequest.CreateFulfillAppleInAppPurchaseRequest(builder, receiptDataOffset, gameContext);
+			var gameContextOffset = builder.CreateByteArrayOrNull(request.gameContext);
+			var offset = com.daldedor.studio.contracts.client_commerce.FulfillAppleInAppPurchaseRequest.CreateFulfillAppleInAppPurchaseRequest(builder, receiptDataOffset, gameContextOffset);
 			
-			builder.Finish(orc.Value);
+			builder.Finish(offset.Value);
 		}
  
 		
@@ -257,66 +257,66 @@ namespace Platform.Sdk.Flatbuffers
 			var packageNameOffset = builder.CreateString(request.packageName);
 			var productIdOffset = builder.CreateString(request.productId);
 			var purchaseTokenOffset = builder.CreateString(request.purchaseToken);
-			var gameContext = builder.CreateByteArrayOrNull(request.gameContext);
-			var orc = com.daldedor.studio.contracts.client_commerce.FulfillGoogleInAppPurchaseRequest.CreateFulfillGoogleInAppPurchaseRequest(builder, packageNameOffset, productIdOffset, purchaseTokenOffset, gameContext);
+			var gameContextOffset = builder.CreateByteArrayOrNull(request.gameContext);
+			var offset = com.daldedor.studio.contracts.client_commerce.FulfillGoogleInAppPurchaseRequest.CreateFulfillGoogleInAppPurchaseRequest(builder, packageNameOffset, productIdOffset, purchaseTokenOffset, gameContextOffset);
 			
-			builder.Finish(orc.Value);
+			builder.Finish(offset.Value);
 		}
  
 		
 		internal static void Encode(this FulfillEpicInAppPurchaseRequest request, FlatBufferBuilder builder)
 		{
 			var entitlementTokenOffset = builder.CreateString(request.entitlementToken);
-			var gameContext = builder.CreateByteArrayOrNull(request.gameContext);
+			var gameContextOffset = builder.CreateByteArrayOrNull(request.gameContext);
 			
-			var orc = com.daldedor.studio.contracts.client_commerce.FulfillEpicInAppPurchaseRequest.CreateFulfillEpicInAppPurchaseRequest(builder, entitlementTokenOffset, gameContext);
-			builder.Finish(orc.Value);
+			var offset = com.daldedor.studio.contracts.client_commerce.FulfillEpicInAppPurchaseRequest.CreateFulfillEpicInAppPurchaseRequest(builder, entitlementTokenOffset, gameContextOffset);
+			builder.Finish(offset.Value);
 		}
  
 		
 		internal static void Encode(this RedeemCouponsRequest request, FlatBufferBuilder builder)
 		{
 
-			var paramNameOffsets = new StringOffset[request.couponCodes.Count];
+			var couponCodeOffsets = new StringOffset[request.couponCodes.Count];
 			for (var i = 0; i < request.couponCodes.Count; i++)
 			{
 				if (request.couponCodes[i] == null)
 				{
                     throw new ArgumentException("Coupon code cannot be null");
                 }
-				paramNameOffsets[i] = builder.CreateString(request.couponCodes[i]);
+				couponCodeOffsets[i] = builder.CreateString(request.couponCodes[i]);
 			}
-			var couponCodesOffset = com.daldedor.studio.contracts.client_commerce.RedeemCouponsRequest.CreateCouponCodesVector(builder, paramNameOffsets);
+			var couponCodesOffset = com.daldedor.studio.contracts.client_commerce.RedeemCouponsRequest.CreateCouponCodesVector(builder, couponCodeOffsets);
 			var localeOffset = builder.CreateStringOrNull(request.locale);
 			
 			com.daldedor.studio.contracts.client_commerce.RedeemCouponsRequest.StartRedeemCouponsRequest(builder);
 			com.daldedor.studio.contracts.client_commerce.RedeemCouponsRequest.AddCouponCodes(builder, couponCodesOffset);
 			com.daldedor.studio.contracts.client_commerce.RedeemCouponsRequest.AddLocale(builder, localeOffset);
-			var orc = com.daldedor.studio.contracts.client_commerce.RedeemCouponsRequest.EndRedeemCouponsRequest(builder);
-			builder.Finish(orc.Value);
+			var offset = com.daldedor.studio.contracts.client_commerce.RedeemCouponsRequest.EndRedeemCouponsRequest(builder);
+			builder.Finish(offset.Value);
 		}
 
 		
 		internal static void Encode(this VerifyCouponsRequest request, FlatBufferBuilder builder)
 		{
 			
-			var paramNameOffsets = new StringOffset[request.couponCodes.Count];
+			var couponCodeOffsets = new StringOffset[request.couponCodes.Count];
 			for (var i = 0; i < request.couponCodes.Count; i++)
 			{
 				if (request.couponCodes[i] == null)
 				{
                     throw new ArgumentException("Coupon code cannot be null");
                 }
-				paramNameOffsets[i] = builder.CreateString(request.couponCodes[i]);
+				couponCodeOffsets[i] = builder.CreateString(request.couponCodes[i]);
 			}
-			var couponCodesOffset = com.daldedor.studio.contracts.client_commerce.VerifyCouponsRequest.CreateCouponCodesVector(builder, paramNameOffsets);
+			var couponCodesOffset = com.daldedor.studio.contracts.client_commerce.VerifyCouponsRequest.CreateCouponCodesVector(builder, couponCodeOffsets);
 			var localeOffset = builder.CreateStringOrNull(request.locale);
 			
 			com.daldedor.studio.contracts.client_commerce.VerifyCouponsRequest.StartVerifyCouponsRequest(builder);
 			com.daldedor.studio.contracts.client_commerce.VerifyCouponsRequest.AddCouponCodes(builder, couponCodesOffset);
 			com.daldedor.studio.contracts.client_commerce.VerifyCouponsRequest.AddLocale(builder, localeOffset);
-			var orc = com.daldedor.studio.contracts.client_commerce.VerifyCouponsRequest.EndVerifyCouponsRequest(builder);
-			builder.Finish(orc.Value);
+			var offset = com.daldedor.studio.contracts.client_commerce.VerifyCouponsRequest.EndVerifyCouponsRequest(builder);
+			builder.Finish(offset.Value);
 		}
 		
 		
@@ -326,8 +326,8 @@ namespace Platform.Sdk.Flatbuffers
 			
 			com.daldedor.studio.contracts.client_commerce.GetInvoiceRequest.StartGetInvoiceRequest(builder);
 			com.daldedor.studio.contracts.client_commerce.GetInvoiceRequest.AddInvoiceId(builder, invoiceIdOffset);
-			var orc = com.daldedor.studio.contracts.client_commerce.GetInvoiceRequest.EndGetInvoiceRequest(builder);
-			builder.Finish(orc.Value);
+			var offset = com.daldedor.studio.contracts.client_commerce.GetInvoiceRequest.EndGetInvoiceRequest(builder);
+			builder.Finish(offset.Value);
 		}
 		
 		internal static void Encode(this CreateCollectionRequest request, FlatBufferBuilder builder)
@@ -361,7 +361,7 @@ namespace Platform.Sdk.Flatbuffers
 				itemOffsets[i] = com.daldedor.studio.contracts.client_inventory.CountedItem.CreateCountedItem(builder, item.hi, item.lo, item.count);
 			}
 			
-			var itemsOffset = com.daldedor.studio.contracts.client_inventory.CreateCollectionRequest.CreateItemsVector(builder, itemOffsets);
+			var itemsOffset = com.daldedor.studio.contracts.client_inventory.UpdateCollectionRequest.CreateItemsVector(builder, itemOffsets);
 			var updateOffset = com.daldedor.studio.contracts.client_inventory.UpdateCollectionRequest.CreateUpdateCollectionRequest(builder, collectionIdOffset, nameOffset, itemsOffset, metadataOffset);
 			builder.Finish(updateOffset.Value);
 		}
@@ -382,16 +382,16 @@ namespace Platform.Sdk.Flatbuffers
 				keyOffsets[i] = builder.CreateString(str);
 			}
 			var keysOffset = com.daldedor.studio.contracts.client_profile.ProfileDataGetRequest.CreateKeysVector(builder, keyOffsets);
-			var orc = com.daldedor.studio.contracts.client_profile.ProfileDataGetRequest.CreateProfileDataGetRequest(builder, ownerOffset, keysOffset);
-			builder.Finish(orc.Value);
+			var offset = com.daldedor.studio.contracts.client_profile.ProfileDataGetRequest.CreateProfileDataGetRequest(builder, ownerOffset, keysOffset);
+			builder.Finish(offset.Value);
 		}
 
 		
 		internal static void Encode(this ProfileDataGetAllRequest request, FlatBufferBuilder builder)
 		{
 			var ownerOffset = builder.CreateStringOrNull(request.owner);
-			var orc = com.daldedor.studio.contracts.client_profile.ProfileDataGetAllRequest.CreateProfileDataGetAllRequest(builder, ownerOffset);
-			builder.Finish(orc.Value);
+			var offset = com.daldedor.studio.contracts.client_profile.ProfileDataGetAllRequest.CreateProfileDataGetAllRequest(builder, ownerOffset);
+			builder.Finish(offset.Value);
 		}
 		
 		internal static void Encode(this DataStoreGetRequest request, FlatBufferBuilder builder)
@@ -400,8 +400,8 @@ namespace Platform.Sdk.Flatbuffers
 			
 			com.daldedor.studio.contracts.client_user.UserDataGetRequest.StartUserDataGetRequest(builder);
 			com.daldedor.studio.contracts.client_user.UserDataGetRequest.AddKey(builder, keyOffset);
-			var orc = com.daldedor.studio.contracts.client_user.UserDataGetRequest.EndUserDataGetRequest(builder);
-			builder.Finish(orc.Value);
+			var offset = com.daldedor.studio.contracts.client_user.UserDataGetRequest.EndUserDataGetRequest(builder);
+			builder.Finish(offset.Value);
 		}
 		
 		
@@ -414,8 +414,8 @@ namespace Platform.Sdk.Flatbuffers
 			com.daldedor.studio.contracts.client_user.UserDataSaveRequest.AddKey(builder, keyOffset);
 			com.daldedor.studio.contracts.client_user.UserDataSaveRequest.AddData(builder, dataOffset);
 			com.daldedor.studio.contracts.client_user.UserDataSaveRequest.AddExpectedVersion(builder, request.expectedVersion);
-			var orc = com.daldedor.studio.contracts.client_user.UserDataSaveRequest.EndUserDataSaveRequest(builder);
-			builder.Finish(orc.Value);
+			var offset = com.daldedor.studio.contracts.client_user.UserDataSaveRequest.EndUserDataSaveRequest(builder);
+			builder.Finish(offset.Value);
 		}
 		
 		
@@ -427,34 +427,34 @@ namespace Platform.Sdk.Flatbuffers
 			com.daldedor.studio.contracts.client_user.UserDataOverwriteRequest.StartUserDataOverwriteRequest(builder);
 			com.daldedor.studio.contracts.client_user.UserDataOverwriteRequest.AddKey(builder, keyOffset);
 			com.daldedor.studio.contracts.client_user.UserDataOverwriteRequest.AddData(builder, dataOffset);
-			var orc = com.daldedor.studio.contracts.client_user.UserDataOverwriteRequest.EndUserDataOverwriteRequest(builder);
-			builder.Finish(orc.Value);
+			var offset = com.daldedor.studio.contracts.client_user.UserDataOverwriteRequest.EndUserDataOverwriteRequest(builder);
+			builder.Finish(offset.Value);
 		}
 		
 		internal static void Encode(this GetCollectionRequest request, FlatBufferBuilder builder)
 		{
 			var collectionIdOffset = builder.CreateStringOrNull(request.collectionId);
-			var orc = com.daldedor.studio.contracts.client_inventory.GetCollectionRequest.CreateGetCollectionRequest(builder, collectionIdOffset);
-			builder.Finish(orc.Value);
+			var offset = com.daldedor.studio.contracts.client_inventory.GetCollectionRequest.CreateGetCollectionRequest(builder, collectionIdOffset);
+			builder.Finish(offset.Value);
 		}
 		
 		internal static void Encode(this DeleteCollectionRequest request, FlatBufferBuilder builder)
 		{
 			var collectionIdOffset = builder.CreateStringOrNull(request.collectionId);
-			var orc = com.daldedor.studio.contracts.client_inventory.DeleteCollectionRequest.CreateDeleteCollectionRequest(builder, collectionIdOffset);
-			builder.Finish(orc.Value);
+			var offset = com.daldedor.studio.contracts.client_inventory.DeleteCollectionRequest.CreateDeleteCollectionRequest(builder, collectionIdOffset);
+			builder.Finish(offset.Value);
 		}
 		
 		internal static void Encode(this JoinGameRequest request, FlatBufferBuilder builder)
 		{
 			var ticketOffset = builder.CreateString(request.ticket);
-			var matchContext = EncodeSignedMatchContext(builder, request.matchContext);
+			var matchContextOffset = EncodeSignedMatchContext(builder, request.matchContext);
 			
 			com.daldedor.studio.contracts.client_gameserver.JoinGameRequest.StartJoinGameRequest(builder);
 			com.daldedor.studio.contracts.client_gameserver.JoinGameRequest.AddTicket(builder, ticketOffset);
-			com.daldedor.studio.contracts.client_gameserver.JoinGameRequest.AddMatchContext(builder, matchContext);
-			var orc = com.daldedor.studio.contracts.client_gameserver.JoinGameRequest.EndJoinGameRequest(builder);
-			builder.Finish(orc.Value);
+			com.daldedor.studio.contracts.client_gameserver.JoinGameRequest.AddMatchContext(builder, matchContextOffset);
+			var offset = com.daldedor.studio.contracts.client_gameserver.JoinGameRequest.EndJoinGameRequest(builder);
+			builder.Finish(offset.Value);
 		}
 
 		public static Offset<com.daldedor.studio.contracts.client_signeddata.SignedMatchContext> EncodeSignedMatchContext(FlatBufferBuilder builder, SignedMatchContext signedMatchContext)
@@ -476,17 +476,17 @@ namespace Platform.Sdk.Flatbuffers
 			com.daldedor.studio.contracts.client_gameserver.GameMessage.StartGameMessage(builder);
 			com.daldedor.studio.contracts.client_gameserver.GameMessage.AddGameId(builder, gameIdOffset);
 			com.daldedor.studio.contracts.client_gameserver.GameMessage.AddMessage(builder, messageOffset);
-			var orc = com.daldedor.studio.contracts.client_gameserver.GameMessage.EndGameMessage(builder);
-			builder.Finish(orc.Value);
+			var offset = com.daldedor.studio.contracts.client_gameserver.GameMessage.EndGameMessage(builder);
+			builder.Finish(offset.Value);
 		}
 		
 		internal static void Encode(this QueryRequest request, FlatBufferBuilder builder)
 		{
-			var gameContext = builder.CreateByteArray(request.gameContext);
-			var queryId = builder.CreateString(request.queryId);
-			var orc = com.daldedor.studio.contracts.client_gameserver.QueryRequest.CreateQueryRequest(builder, queryId, gameContext);
+			var gameContextOffset = builder.CreateByteArray(request.gameContext);
+			var queryIdOffset = builder.CreateString(request.queryId);
+			var offset = com.daldedor.studio.contracts.client_gameserver.QueryRequest.CreateQueryRequest(builder, queryIdOffset, gameContextOffset);
 			
-			builder.Finish(orc.Value);
+			builder.Finish(offset.Value);
 		}
 		
 		static StringOffset[] CreateCheckedStrings(FlatBufferBuilder builder, List<string> strings, string what)
@@ -513,8 +513,8 @@ namespace Platform.Sdk.Flatbuffers
 			com.daldedor.studio.contracts.client_query.ClaimQueryRequest.AddInventoryNeeded(builder, request.inventoryNeeded);
 			com.daldedor.studio.contracts.client_query.ClaimQueryRequest.AddWalletNeeded(builder, request.walletNeeded);
 			com.daldedor.studio.contracts.client_query.ClaimQueryRequest.AddContext(builder, contextOffset);
-			var orc = com.daldedor.studio.contracts.client_query.ClaimQueryRequest.EndClaimQueryRequest(builder);
-			builder.Finish(orc.Value);
+			var offset = com.daldedor.studio.contracts.client_query.ClaimQueryRequest.EndClaimQueryRequest(builder);
+			builder.Finish(offset.Value);
 		}
 		
 		internal static void Encode(this ProfileQueryRequest request, FlatBufferBuilder builder)
@@ -542,16 +542,16 @@ namespace Platform.Sdk.Flatbuffers
 			com.daldedor.studio.contracts.client_query.ProfileQueryRequest.AddTargetKey(builder, targetKeyOffset);
 			com.daldedor.studio.contracts.client_query.ProfileQueryRequest.AddAdditionalKeys(builder, additionalKeysOffset);
 			com.daldedor.studio.contracts.client_query.ProfileQueryRequest.AddContext(builder, contextOffset);
-			var orc = com.daldedor.studio.contracts.client_query.ProfileQueryRequest.EndProfileQueryRequest(builder);
-			builder.Finish(orc.Value);
+			var offset = com.daldedor.studio.contracts.client_query.ProfileQueryRequest.EndProfileQueryRequest(builder);
+			builder.Finish(offset.Value);
 		}
 		
 		internal static void Encode(this InfoQueryRequest request, FlatBufferBuilder builder)
 		{
 			var contextOffset = builder.CreateByteArrayOrNull(request.context);
-			var orc = com.daldedor.studio.contracts.client_query.InfoQueryRequest.CreateInfoQueryRequest(builder, contextOffset);
+			var offset = com.daldedor.studio.contracts.client_query.InfoQueryRequest.CreateInfoQueryRequest(builder, contextOffset);
 			
-			builder.Finish(orc.Value);
+			builder.Finish(offset.Value);
 		}
 		
 		internal static void Encode(this ConfigDocumentGetRequest request, FlatBufferBuilder builder)
@@ -562,8 +562,8 @@ namespace Platform.Sdk.Flatbuffers
 			GetConfigDocumentRequest.StartGetConfigDocumentRequest(builder);
 			GetConfigDocumentRequest.AddId(builder, idOffset);
 			GetConfigDocumentRequest.AddIfNewerThan(builder, ifNewerThanOffset);
-			var orc = GetConfigDocumentRequest.EndGetConfigDocumentRequest(builder);
-			builder.Finish(orc.Value);
+			var offset = GetConfigDocumentRequest.EndGetConfigDocumentRequest(builder);
+			builder.Finish(offset.Value);
 		}
 		
 		internal static void Encode(this ConfigDocumentGetMultipleRequest request, FlatBufferBuilder builder)
@@ -578,8 +578,8 @@ namespace Platform.Sdk.Flatbuffers
 			}
 			
 			var documentsOffset = GetConfigDocumentsRequest.CreateRequestsVector(builder, configDocumentOffsets);
-			var orc = GetConfigDocumentsRequest.CreateGetConfigDocumentsRequest(builder, documentsOffset);
-			builder.Finish(orc.Value);
+			var offset = GetConfigDocumentsRequest.CreateGetConfigDocumentsRequest(builder, documentsOffset);
+			builder.Finish(offset.Value);
 		}
 		
 		internal static void Encode(this BeginMatchmaking request, FlatBufferBuilder builder)
@@ -589,38 +589,36 @@ namespace Platform.Sdk.Flatbuffers
 			com.daldedor.studio.contracts.client_matchmaker.BeginMatchmaking.StartBeginMatchmaking(builder);
 			com.daldedor.studio.contracts.client_matchmaker.BeginMatchmaking.AddTxid(builder, request.txid);
 			com.daldedor.studio.contracts.client_matchmaker.BeginMatchmaking.AddContext(builder, contextOffset);
-			var orc = com.daldedor.studio.contracts.client_matchmaker.BeginMatchmaking.EndBeginMatchmaking(builder);
-			builder.Finish(orc.Value);
+			var offset = com.daldedor.studio.contracts.client_matchmaker.BeginMatchmaking.EndBeginMatchmaking(builder);
+			builder.Finish(offset.Value);
 		}
 		
 		internal static void Encode(this CancelMatchmaking request, FlatBufferBuilder builder)
 		{
 			com.daldedor.studio.contracts.client_matchmaker.CancelMatchmaking.StartCancelMatchmaking(builder);
 			com.daldedor.studio.contracts.client_matchmaker.CancelMatchmaking.AddTxid(builder, request.txid);
-			var orc = com.daldedor.studio.contracts.client_matchmaker.CancelMatchmaking.EndCancelMatchmaking(builder);
-			builder.Finish(orc.Value);
+			var offset = com.daldedor.studio.contracts.client_matchmaker.CancelMatchmaking.EndCancelMatchmaking(builder);
+			builder.Finish(offset.Value);
 		}
 		
 		internal static void Encode(this ProposeDirectMatch request, FlatBufferBuilder builder)
 		{
-			var accountId = EncodeSignedAccountId(builder, request.targetAccountId);
+			var targetAccountIdOffset = EncodeSignedAccountId(builder, request.targetAccountId);
 			var contextOffset = builder.CreateByteArrayOrNull(request.context);
 			
 			com.daldedor.studio.contracts.client_matchmaker.ProposeDirectMatch.StartProposeDirectMatch(builder);
 			com.daldedor.studio.contracts.client_matchmaker.ProposeDirectMatch.AddTxid(builder, request.txid);
-			com.daldedor.studio.contracts.client_matchmaker.ProposeDirectMatch.AddTargetAccountId(builder, accountId);
+			com.daldedor.studio.contracts.client_matchmaker.ProposeDirectMatch.AddTargetAccountId(builder, targetAccountIdOffset);
 			com.daldedor.studio.contracts.client_matchmaker.ProposeDirectMatch.AddContext(builder, contextOffset);
-			var orc = com.daldedor.studio.contracts.client_matchmaker.ProposeDirectMatch.EndProposeDirectMatch(builder);
-			builder.Finish(orc.Value);
+			var offset = com.daldedor.studio.contracts.client_matchmaker.ProposeDirectMatch.EndProposeDirectMatch(builder);
+			builder.Finish(offset.Value);
 		}
 
 		public static Offset<com.daldedor.studio.contracts.client_signeddata.SignedAccountId> EncodeSignedAccountId(FlatBufferBuilder builder, SignedAccountId signedAccountId)
 		{
 			var accountIdOffset = builder.CreateString(signedAccountId.accountId);
 			var signatureOffset = builder.CreateByteArrayOrNull(signedAccountId.signature);
-			var orc = com.daldedor.studio.contracts.client_signeddata.SignedAccountId.CreateSignedAccountId(builder, accountIdOffset, signedAccountId.issuedAt, signatureOffset);
-			
-			return orc;
+			return com.daldedor.studio.contracts.client_signeddata.SignedAccountId.CreateSignedAccountId(builder, accountIdOffset, signedAccountId.issuedAt, signatureOffset);
 		}
 
 		static Offset<com.daldedor.studio.contracts.client_matchmaker.DirectMatchInvitation> EncodeDirectMatchInvitation(DirectMatchInvitation invitation, FlatBufferBuilder builder)
@@ -629,18 +627,16 @@ namespace Platform.Sdk.Flatbuffers
 			var mmTokenOffset = builder.CreateString(invitation.mmToken);
 			var sharedContextOffset = builder.CreateByteArrayOrNull(invitation.sharedContext);
 			var signatureOffset = builder.CreateByteArray(invitation.signature);
-			var orc = com.daldedor.studio.contracts.client_matchmaker.DirectMatchInvitation.CreateDirectMatchInvitation(builder, sourceAccountIdOffset, mmTokenOffset, invitation.issuedAt, sharedContextOffset, signatureOffset);
-			
-			return orc;
+			return com.daldedor.studio.contracts.client_matchmaker.DirectMatchInvitation.CreateDirectMatchInvitation(builder, sourceAccountIdOffset, mmTokenOffset, invitation.issuedAt, sharedContextOffset, signatureOffset);
 		}
 		
 		internal static void Encode(this AcceptDirectMatch request, FlatBufferBuilder builder)
 		{
-			var invitation = EncodeDirectMatchInvitation(request.invitation, builder);
+			var invitationOffset = EncodeDirectMatchInvitation(request.invitation, builder);
 			var contextOffset = builder.CreateByteArrayOrNull(request.context);
 
-			var orc = com.daldedor.studio.contracts.client_matchmaker.AcceptDirectMatch.CreateAcceptDirectMatch(builder, request.txid, invitation, contextOffset);
-			builder.Finish(orc.Value);
+			var offset = com.daldedor.studio.contracts.client_matchmaker.AcceptDirectMatch.CreateAcceptDirectMatch(builder, request.txid, invitationOffset, contextOffset);
+			builder.Finish(offset.Value);
 		}
 
 		 
@@ -649,45 +645,45 @@ namespace Platform.Sdk.Flatbuffers
 		{
 			MigrateTCGODataRequest.StartMigrateTCGODataRequest(builder);
 			MigrateTCGODataRequest.AddDryRun(builder, request.dryRun);
-			var orc = MigrateTCGODataRequest.EndMigrateTCGODataRequest(builder);
-			builder.Finish(orc.Value);
+			var offset = MigrateTCGODataRequest.EndMigrateTCGODataRequest(builder);
+			builder.Finish(offset.Value);
 		}
 		
 		internal static void Encode(this LatestInboxMessagesRequest request, FlatBufferBuilder builder)
 		{
 			var paginationContinueKeyOffset = builder.CreateStringOrNull(request.paginationContinueKey);
-			var orc = com.daldedor.studio.contracts.client_inbox.LatestInboxMessagesRequest.CreateLatestInboxMessagesRequest(builder, paginationContinueKeyOffset);
+			var offset = com.daldedor.studio.contracts.client_inbox.LatestInboxMessagesRequest.CreateLatestInboxMessagesRequest(builder, paginationContinueKeyOffset);
 			
-			builder.Finish(orc.Value);
+			builder.Finish(offset.Value);
 		}
 		
 		internal static void Encode(this GetInboxMessageRequest request, FlatBufferBuilder builder)
 		{
 			var messageIdOffset = builder.CreateStringOrNull(request.messageId);
-			var orc = com.daldedor.studio.contracts.client_inbox.GetInboxMessageRequest.CreateGetInboxMessageRequest(builder, messageIdOffset);
-			builder.Finish(orc.Value);
+			var offset = com.daldedor.studio.contracts.client_inbox.GetInboxMessageRequest.CreateGetInboxMessageRequest(builder, messageIdOffset);
+			builder.Finish(offset.Value);
 		}
 		
 		internal static void Encode(this MarkReceivedRequest request, FlatBufferBuilder builder)
 		{
 			var messageIdOffset = builder.CreateStringOrNull(request.messageId);
-			var orc = com.daldedor.studio.contracts.client_inbox.MarkReceivedRequest.CreateMarkReceivedRequest(builder, messageIdOffset);
-			builder.Finish(orc.Value);
+			var offset = com.daldedor.studio.contracts.client_inbox.MarkReceivedRequest.CreateMarkReceivedRequest(builder, messageIdOffset);
+			builder.Finish(offset.Value);
 		}
 		
 		internal static void Encode(this MarkSeenRequest request, FlatBufferBuilder builder)
 		{
 			var messageIdOffset = builder.CreateStringOrNull(request.messageId);
-			var orc = com.daldedor.studio.contracts.client_inbox.MarkSeenRequest.CreateMarkSeenRequest(builder, messageIdOffset);
-			builder.Finish(orc.Value);
+			var offset = com.daldedor.studio.contracts.client_inbox.MarkSeenRequest.CreateMarkSeenRequest(builder, messageIdOffset);
+			builder.Finish(offset.Value);
 		}
 		
 		internal static void Encode(this QueryRouteRequest request, FlatBufferBuilder builder)
 		{
 			var clientTypeAccessKeyOffset = builder.CreateString(request.clientTypeAccessKey);
-			var orc = com.daldedor.studio.contracts.client_routing.QueryRouteRequest.CreateQueryRouteRequest(builder, clientTypeAccessKeyOffset);
+			var offset = com.daldedor.studio.contracts.client_routing.QueryRouteRequest.CreateQueryRouteRequest(builder, clientTypeAccessKeyOffset);
 			
-			builder.Finish(orc.Value);
+			builder.Finish(offset.Value);
 		}
 		
 		internal static void Encode(this SelfAction request, FlatBufferBuilder builder)
@@ -696,8 +692,8 @@ namespace Platform.Sdk.Flatbuffers
 			
 			com.daldedor.studio.contracts.client_friend.SelfAction.StartSelfAction(builder);
 			com.daldedor.studio.contracts.client_friend.SelfAction.AddExternalToken(builder, externalTokenOffset);
-			var orc = com.daldedor.studio.contracts.client_friend.SelfAction.EndSelfAction(builder);
-			builder.Finish(orc.Value);
+			var offset = com.daldedor.studio.contracts.client_friend.SelfAction.EndSelfAction(builder);
+			builder.Finish(offset.Value);
 		}
 		
 		internal static void Encode(this FriendAction request, FlatBufferBuilder builder)
@@ -708,8 +704,8 @@ namespace Platform.Sdk.Flatbuffers
 			com.daldedor.studio.contracts.client_friend.FriendAction.StartFriendAction(builder);
 			com.daldedor.studio.contracts.client_friend.FriendAction.AddExternalToken(builder, externalTokenOffset);
 			com.daldedor.studio.contracts.client_friend.FriendAction.AddPtcsAccountGuid(builder, ptcsAccountGuidOffset);
-			var orc = com.daldedor.studio.contracts.client_friend.FriendAction.EndFriendAction(builder);
-			builder.Finish(orc.Value);
+			var offset = com.daldedor.studio.contracts.client_friend.FriendAction.EndFriendAction(builder);
+			builder.Finish(offset.Value);
 		}
 		
 		internal static void Encode(this NamedFriendAction request, FlatBufferBuilder builder)
@@ -722,8 +718,8 @@ namespace Platform.Sdk.Flatbuffers
 			com.daldedor.studio.contracts.client_friend.NamedFriendAction.AddExternalToken(builder, externalTokenOffset);
 			com.daldedor.studio.contracts.client_friend.NamedFriendAction.AddPtcsAccountGuid(builder, ptcsAccountGuidOffset);
 			com.daldedor.studio.contracts.client_friend.NamedFriendAction.AddPtcsScreenName(builder, ptcsScreenNameOffset);
-			var orc = com.daldedor.studio.contracts.client_friend.NamedFriendAction.EndNamedFriendAction(builder);
-			builder.Finish(orc.Value);
+			var offset = com.daldedor.studio.contracts.client_friend.NamedFriendAction.EndNamedFriendAction(builder);
+			builder.Finish(offset.Value);
 		}
 		
 		
@@ -746,9 +742,9 @@ namespace Platform.Sdk.Flatbuffers
 			com.daldedor.studio.contracts.client_friend.GetAllFriendsRequest.StartGetAllFriendsRequest(builder);
 			com.daldedor.studio.contracts.client_friend.GetAllFriendsRequest.AddExternalToken(builder, externalTokenOffset);
 			com.daldedor.studio.contracts.client_friend.GetAllFriendsRequest.AddProfileKeys(builder, profileKeysOffset);
-			var orc = com.daldedor.studio.contracts.client_friend.GetAllFriendsRequest.EndGetAllFriendsRequest(builder);
+			var offset = com.daldedor.studio.contracts.client_friend.GetAllFriendsRequest.EndGetAllFriendsRequest(builder);
 			
-			builder.Finish(orc.Value);
+			builder.Finish(offset.Value);
 		}
 		
 		internal static void Encode(this GetAllFriendRequestsRequest request, FlatBufferBuilder builder)
@@ -770,9 +766,9 @@ namespace Platform.Sdk.Flatbuffers
 			com.daldedor.studio.contracts.client_friend.GetAllFriendRequestsRequest.StartGetAllFriendRequestsRequest(builder);
 			com.daldedor.studio.contracts.client_friend.GetAllFriendRequestsRequest.AddExternalToken(builder, externalTokenOffset);
 			com.daldedor.studio.contracts.client_friend.GetAllFriendRequestsRequest.AddProfileKeys(builder, profileKeysOffset);
-			var orc = com.daldedor.studio.contracts.client_friend.GetAllFriendRequestsRequest.EndGetAllFriendRequestsRequest(builder);
+			var offset = com.daldedor.studio.contracts.client_friend.GetAllFriendRequestsRequest.EndGetAllFriendRequestsRequest(builder);
 			
-			builder.Finish(orc.Value);
+			builder.Finish(offset.Value);
 		}
     }
 }
