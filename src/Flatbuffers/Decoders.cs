@@ -40,7 +40,7 @@ namespace Platform.Sdk.Flatbuffers
             { typeof(GetWalletResponse), DecodeGetWalletResponse },
             { typeof(GetInvoiceResponse), DecodeGetInvoiceResponse },
             { typeof(PurchaseShopOfferingsResponse), DecodePurchaseShopOfferingsResponse },
-            { typeof(FulfillInAppPurchaseResponse), DecodeInAppPurchaseResponse },
+            { typeof(FulfillInAppPurchaseResponse), DecodeFulfillInAppPurchaseResponse },
             { typeof(PurchaseUpdateNotification), DecodePurchaseUpdateNotification },
             { typeof(InAppPurchaseValidationNotification), DecodeInAppPurchaseValidationNotification },
             { typeof(RedeemCouponsResponse), DecodeRedeemCouponsResponse },
@@ -92,9 +92,9 @@ namespace Platform.Sdk.Flatbuffers
 
         public static T Decode<T>(ByteBuffer bytes)
         {
-            if (Map.TryGetValue(typeof(T), out var protocol))
+            if (Map.TryGetValue(typeof(T), out var decoder))
             {
-                return (T) protocol(bytes);
+                return (T) decoder(bytes);
             }
             
             throw new InvalidOperationException("No flatbuffer decoder is defined for type " + typeof(T));
@@ -191,7 +191,7 @@ namespace Platform.Sdk.Flatbuffers
             var shopOfferingInfoList = new List<ShopOfferingInfo>();
             for (var i = 0; i < table.ShopOfferingInfosLength; i++)
             {
-                if (table.ShopOfferingInfos(i).HasValue != false)
+                if (table.ShopOfferingInfos(i).HasValue)
                 {
                     var shopOfferingInfo = table.ShopOfferingInfos(i).Value;
                     var shopOfferingInfoItem = new ShopOfferingInfo
@@ -230,7 +230,7 @@ namespace Platform.Sdk.Flatbuffers
             return new PurchaseShopOfferingsResponse(table.InvoiceId, PurchaseStatusConverter.Transform(table.Status), table.Message, invalidOfferings);
         }
         
-        private static FulfillInAppPurchaseResponse DecodeInAppPurchaseResponse(ByteBuffer bytes)
+        private static FulfillInAppPurchaseResponse DecodeFulfillInAppPurchaseResponse(ByteBuffer bytes)
         {
             return new FulfillInAppPurchaseResponse();
         }
@@ -267,7 +267,7 @@ namespace Platform.Sdk.Flatbuffers
 
         private static InvoiceInfo DecodeInvoiceInfo(Nullable<com.daldedor.studio.contracts.client_commerce.InvoiceInfo> clientInvoice)
         {
-            if(clientInvoice.HasValue && clientInvoice.HasValue)
+            if(clientInvoice.HasValue)
             {
                 var clientInvoiceInfo = clientInvoice.Value;
                 return new InvoiceInfo
@@ -322,8 +322,7 @@ namespace Platform.Sdk.Flatbuffers
         private static GetInvoiceResponse DecodeGetInvoiceResponse(ByteBuffer bytes)
         {
             var table = com.daldedor.studio.contracts.client_commerce.GetInvoiceResponse.GetRootAsGetInvoiceResponse(bytes);
-            var invoiceinfo = DecodeInvoiceInfo(table.InvoiceInfo);
-            return new GetInvoiceResponse(invoiceinfo);
+            return new GetInvoiceResponse(DecodeInvoiceInfo(table.InvoiceInfo));
         }
 
         private static RedeemCouponsResponse DecodeRedeemCouponsResponse(ByteBuffer bytes)
@@ -573,7 +572,7 @@ namespace Platform.Sdk.Flatbuffers
         private static DirectMatchInvitation DecodeDirectMatchInvitation(ByteBuffer bytes)
         {
             var table = com.daldedor.studio.contracts.client_matchmaker.DirectMatchInvitation.GetRootAsDirectMatchInvitation(bytes);
-            return new DirectMatchInvitation(table.SourceAccountId, table.MmToken, table.IssuedAt, (byte[])(Array)table.GetSharedContextArray(), (byte[])(Array)table.GetSignatureArray());
+            return new DirectMatchInvitation(table.SourceAccountId, table.MmToken, table.IssuedAt, table.GetSharedContextArray(), table.GetSignatureArray());
         }
         
         private static JoinGame DecodeJoinGame(ByteBuffer bytes)
@@ -648,9 +647,9 @@ namespace Platform.Sdk.Flatbuffers
             for (var i = 0; i < table.ItemsMigratedLength; ++i)
             {
                 var item = new TCGOMigrationGrantedItem();
-                var other = table.ItemsMigrated(i).Value;
-                item.itemId = other.ItemId;
-                item.quantity = other.Quantity;
+                var migratedItem = table.ItemsMigrated(i).Value;
+                item.itemId = migratedItem.ItemId;
+                item.quantity = migratedItem.Quantity;
                 response.itemsMigrated.Add(item);
             }
 
@@ -658,9 +657,9 @@ namespace Platform.Sdk.Flatbuffers
             for (var i = 0; i < table.CurrencyGrantedLength; ++i)
             {
                 var currency = new TCGOMigrationGrantedCurrency();
-                var other = table.CurrencyGranted(i).Value;
-                currency.currencyName = other.CurrencyName;
-                currency.quantity = other.Quantity;
+                var grantedCurrency = table.CurrencyGranted(i).Value;
+                currency.currencyName = grantedCurrency.CurrencyName;
+                currency.quantity = grantedCurrency.Quantity;
                 response.currencyGranted.Add(currency);
             }
 
@@ -741,7 +740,7 @@ namespace Platform.Sdk.Flatbuffers
         
         private static ConfigDocumentGetResponse DecodeConfigDocumentGetResponse(com.daldedor.studio.contracts.client_config.GetConfigDocumentResponse table)
         {
-            var data = default(Dictionary<string, ConfigDocumentResponseValue>);
+            Dictionary<string, ConfigDocumentResponseValue> data = null;
 
             var dataLength = table.DataLength;
             if (dataLength > 0)
@@ -752,7 +751,7 @@ namespace Platform.Sdk.Flatbuffers
                     var kv = table.Data(i).Value;
                     var key = kv.Key;
 
-                    var value = default(ConfigDocumentResponseValue);
+                    ConfigDocumentResponseValue value = null;
                     if (kv.Value.HasValue)
                     {
                         var item = kv.Value.Value;
@@ -786,7 +785,7 @@ namespace Platform.Sdk.Flatbuffers
         {
             var table = com.daldedor.studio.contracts.client_config.GetConfigDocumentsResponse.GetRootAsGetConfigDocumentsResponse(bytes);
 
-            var documents = default(Dictionary<string, ConfigDocumentGetResponse>);
+            Dictionary<string, ConfigDocumentGetResponse> documents = null;
 
             var documentsLength = table.DocumentsLength;
             if (documentsLength > 0)
@@ -797,7 +796,7 @@ namespace Platform.Sdk.Flatbuffers
                     var kv = table.Documents(i).Value;
                     var key = kv.Key;
 
-                    var value = default(ConfigDocumentGetResponse);
+                    ConfigDocumentGetResponse value = null;
                     if (kv.Value.HasValue)
                     {
                         var item = kv.Value.Value;
@@ -824,7 +823,7 @@ namespace Platform.Sdk.Flatbuffers
 
             for (var i = 0; i < table.InboxMessagesLength; i++)
             {
-                if (table.InboxMessages(i).HasValue != false)
+                if (table.InboxMessages(i).HasValue)
                 {
                     var inboxMessageInfo = table.InboxMessages(i).Value;
                     var inboxMessageInfoItem = new InboxMessageInfo
@@ -839,7 +838,7 @@ namespace Platform.Sdk.Flatbuffers
                         type = InboxMessageTypeConverter.transform(inboxMessageInfo.Type)
                     };
 
-                    var data = default(Dictionary<string, string>);
+                    Dictionary<string, string> data = null;
                     var dataLength = inboxMessageInfo.DataLength;
                     if (dataLength > 0)
                     {
@@ -857,14 +856,11 @@ namespace Platform.Sdk.Flatbuffers
                 }
             }
 
-            var hasMoreMessages = table.HasMoreMessages;
-            var paginationContinueKey = table.PaginationContinueKey;
-
             return new LatestInboxMessagesResponse
             {
                 inboxMessages = inboxMessages,
-                hasMoreMessages = hasMoreMessages,
-                paginationContinueKey = paginationContinueKey,
+                hasMoreMessages = table.HasMoreMessages,
+                paginationContinueKey = table.PaginationContinueKey,
             };
         }
 
@@ -885,7 +881,7 @@ namespace Platform.Sdk.Flatbuffers
                 type = InboxMessageTypeConverter.transform(_inboxMessageInfo.Type)
             };
 
-            var data = default(Dictionary<string, string>);
+            Dictionary<string, string> data = null;
             var dataLength = _inboxMessageInfo.DataLength;
             if (dataLength > 0)
             {
@@ -934,7 +930,7 @@ namespace Platform.Sdk.Flatbuffers
 
             for (var i = 0; i < table.FriendInfosLength; i++)
             {
-                if (table.FriendInfos(i).HasValue != false)
+                if (table.FriendInfos(i).HasValue)
                 {
                     var friendInfo = table.FriendInfos(i).Value;
                     var friendInfoItem = new FriendInfo
@@ -947,7 +943,7 @@ namespace Platform.Sdk.Flatbuffers
                     var friendProfileData = new List<FriendProfileData>();
                     for (var j = 0; j < friendInfo.FriendProfileDataLength; j++)
                     {
-                        if (friendInfo.FriendProfileData(j).HasValue != false)
+                        if (friendInfo.FriendProfileData(j).HasValue)
                         {
                             friendProfileData.Add(DecodeFriendProfileData(friendInfo.FriendProfileData(j).Value));
                         }
@@ -984,7 +980,7 @@ namespace Platform.Sdk.Flatbuffers
             var incomingRequests = new List<FriendRequestInfo>();
             for (var i = 0; i < table.IncomingFriendRequestsLength; i++)
             {
-                if (table.IncomingFriendRequests(i).HasValue != false)
+                if (table.IncomingFriendRequests(i).HasValue)
                 {
                     incomingRequests.Add(DecodeFriendRequestInfo(table.IncomingFriendRequests(i).Value));
                 }
@@ -993,7 +989,7 @@ namespace Platform.Sdk.Flatbuffers
             var outgoingRequests = new List<FriendRequestInfo>();
             for (var i = 0; i < table.OutgoingFriendRequestsLength; i++)
             {
-                if (table.OutgoingFriendRequests(i).HasValue != false)
+                if (table.OutgoingFriendRequests(i).HasValue)
                 {
                     outgoingRequests.Add(DecodeFriendRequestInfo(table.OutgoingFriendRequests(i).Value));
                 }
@@ -1016,7 +1012,7 @@ namespace Platform.Sdk.Flatbuffers
             var friendProfileData = new List<FriendProfileData>();
             for (var i = 0; i < clientFriendRequestInfo.FriendProfileDataLength; i++)
             {
-                if (clientFriendRequestInfo.FriendProfileData(i).HasValue != false)
+                if (clientFriendRequestInfo.FriendProfileData(i).HasValue)
                 {
                     friendProfileData.Add(DecodeFriendProfileData(clientFriendRequestInfo.FriendProfileData(i).Value));
                 }
@@ -1035,16 +1031,16 @@ namespace Platform.Sdk.Flatbuffers
         private static SignedAccountId DecodeSignedAccountId(com.daldedor.studio.contracts.client_signeddata.SignedAccountId signedAccountId)
         {
             return new SignedAccountId(signedAccountId.AccountId, signedAccountId.IssuedAt,
-                (byte[])(Array)signedAccountId.GetSignatureArray());
+                signedAccountId.GetSignatureArray());
         }
 
-        private static FriendProfileData DecodeFriendProfileData(com.daldedor.studio.contracts.client_friend.FriendProfileData friendProfileData)
+        private static FriendProfileData DecodeFriendProfileData(com.daldedor.studio.contracts.client_friend.FriendProfileData clientFriendProfileData)
         {
-            var clientFriendProfileData = new FriendProfileData();
-            clientFriendProfileData.key = friendProfileData.Key;
-            clientFriendProfileData.data = friendProfileData.Data;
-            clientFriendProfileData.version = friendProfileData.Version;
-            return clientFriendProfileData;
+            var friendProfileData = new FriendProfileData();
+            friendProfileData.key = clientFriendProfileData.Key;
+            friendProfileData.data = clientFriendProfileData.Data;
+            friendProfileData.version = clientFriendProfileData.Version;
+            return friendProfileData;
         }
 
         private static GetAllBlockedResponse DecodeGetAllBlockedResponse(ByteBuffer bytes)
@@ -1054,7 +1050,7 @@ namespace Platform.Sdk.Flatbuffers
 
             for (var i = 0; i < table.BlockedInfosLength; i++)
             {
-                if (table.BlockedInfos(i).HasValue != false)
+                if (table.BlockedInfos(i).HasValue)
                 {
                     var blockedInfo = table.BlockedInfos(i).Value;
                     var blockedInfoItem = new BlockedInfo
@@ -1110,8 +1106,7 @@ namespace Platform.Sdk.Flatbuffers
         private static SignedMatchContext DecodeSignedMatchContext(ByteBuffer bytes)
         {
             var table = com.daldedor.studio.contracts.client_signeddata.SignedMatchContext.GetRootAsSignedMatchContext(bytes);
-            var result = new SignedMatchContext(table.MmToken, table.IssuedAt, (byte[])(Array)table.GetMatchContextArray(), (byte[])(Array)table.GetSignatureArray());
-            return result;
+            return new SignedMatchContext(table.MmToken, table.IssuedAt, table.GetMatchContextArray(), table.GetSignatureArray());
         }
 
         #endregion SignedData
